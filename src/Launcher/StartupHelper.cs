@@ -1,0 +1,59 @@
+using System;
+using System.Reflection;
+using System.Runtime.CompilerServices;
+using System.Windows.Forms;
+
+namespace Launcher
+{
+  internal static class StartupHelper
+  {
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    internal static void StartApplication()
+    {
+      // Both calls must come before any window is created, which is why they precede the splash.
+      Application.EnableVisualStyles();
+      Application.SetCompatibleTextRenderingDefault(false);
+      a.ZNA92hmoxNre8vigoc.XD1ynrXzOmQX2();
+      string name = Assembly.GetExecutingAssembly().GetName().Name;
+      FreeVideoToApp.Main main = (FreeVideoToApp.Main) null;
+      DVDVideoSoft.Utils.Splash splash = (DVDVideoSoft.Utils.Splash) null;
+      // A missing or unreadable splash image is ignored, leaving splash null, and startup
+      // continues without it.
+      try
+      {
+        splash = DVDVideoSoft.Utils.Splash.ShowSplash(name, new System.Drawing.Bitmap(typeof (FreeVideoToApp.Main).Assembly.GetManifestResourceStream(ResourceLookup.ResourceNames.aw(8612))));
+      }
+      catch
+      {
+      }
+      try
+      {
+        main = new FreeVideoToApp.Main();
+        main.SetSplash(splash);
+      }
+      catch (DVDVideoSoft.AppFxApi.CaughtAndHandledException)
+      {
+        if (splash != null)
+          splash.Close();
+        main = (FreeVideoToApp.Main) null;
+      }
+      catch (Exception ex)
+      {
+        if (splash != null)
+          splash.Close();
+        DVDVideoSoft.DialogForms.ErrorReportForm errorReportForm = new DVDVideoSoft.DialogForms.ErrorReportForm(DVDVideoSoft.Utils.Programs.GetHumanName(name), ex.Message);
+        errorReportForm.ProgramPageUrlSubstring = DVDVideoSoft.Utils.Programs.GetProgramPageUrlSubstring(name);
+        errorReportForm.Icon = FreeVideoToApp.Properties.Resources.FormIcon;
+        int num = (int) errorReportForm.ShowModal((IWin32Window) null);
+      }
+      // A null main means startup failed, so no message loop runs; any splash still open is closed
+      // here instead.
+      if (main != null)
+        Application.Run((Form) main);
+      else if (splash == null)
+        return;
+      else
+        splash.Close();
+    }
+  }
+}

@@ -1,0 +1,463 @@
+using System;
+using System.Drawing;
+using System.ComponentModel;
+using System.Windows.Forms;
+using System.Runtime.CompilerServices;
+using DVDVideoSoft.Controls;
+using DVDVideoSoft.AppFx;
+using Platform.Interop;
+
+namespace FreeVideoToApp
+{
+	public sealed partial class Main : DvsMain
+	{
+		/// <summary>
+		/// Builds every control, then wires handlers and properties while layout is suspended.
+		/// ResumeLayout and PerformLayout run last so the form lays out once, after all resources
+		/// are applied. Controls.Add order sets z-order: earlier-added controls draw on top of
+		/// later ones where they overlap. The attribute keeps the JIT from inlining this method.
+		/// </summary>
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		private void InitializeComponent()
+		{
+			this.components = new System.ComponentModel.Container();
+			var resources = new System.ComponentModel.ComponentResourceManager(typeof(Main));
+			this.folderBrowser = new System.Windows.Forms.FolderBrowserDialog();
+			this.addFileDialog = new System.Windows.Forms.OpenFileDialog();
+			this.listContextMenu = new System.Windows.Forms.ContextMenuStrip(this.components);
+			this.addFilesMenuItem = new System.Windows.Forms.ToolStripMenuItem();
+			this.toolStripSeparator1 = new System.Windows.Forms.ToolStripSeparator();
+			this.selectAllMenuItem = new System.Windows.Forms.ToolStripMenuItem();
+			this.refreshMenuItem = new System.Windows.Forms.ToolStripMenuItem();
+			this.selectionMenuItem = new System.Windows.Forms.ToolStripMenuItem();
+			this.toolStripSeparator2 = new System.Windows.Forms.ToolStripSeparator();
+			this.convertMenuItem = new System.Windows.Forms.ToolStripMenuItem();
+			this.toolStripSeparator3 = new System.Windows.Forms.ToolStripSeparator();
+			this.saveReportMenuItem = new System.Windows.Forms.ToolStripMenuItem();
+			this.addFromListMenuItem = new System.Windows.Forms.ToolStripMenuItem();
+			this.toolStripSeparator4 = new System.Windows.Forms.ToolStripSeparator();
+			this.contextMenuItem = new System.Windows.Forms.ToolStripMenuItem();
+			this.toolStripSeparator5 = new System.Windows.Forms.ToolStripSeparator();
+			this.extraMenuItem = new System.Windows.Forms.ToolStripMenuItem();
+			this.restartMenuItem = new System.Windows.Forms.ToolStripMenuItem();
+			this.loadMenuItem = new System.Windows.Forms.ToolStripMenuItem();
+			this.saveFileDialog = new System.Windows.Forms.SaveFileDialog();
+			this.listFileDialog = new System.Windows.Forms.OpenFileDialog();
+			this.refreshTimer = new System.Windows.Forms.Timer(this.components);
+			this.toolTip = new System.Windows.Forms.ToolTip(this.components);
+			this.editPresetButton = new System.Windows.Forms.Button();
+			this.mergeButton = new System.Windows.Forms.Button();
+			this.moveDownButton = new System.Windows.Forms.Button();
+			this.IDB_OUTPUTPATH = new System.Windows.Forms.Button();
+			this.openFolderButton = new System.Windows.Forms.Button();
+			this.pollTimer = new System.Windows.Forms.Timer(this.components);
+			this.sizeLabel = new System.Windows.Forms.Label();
+			this.categoryBox = new System.Windows.Forms.ComboBox();
+			this.titleLabel = new System.Windows.Forms.Label();
+			this.pathLabel = new System.Windows.Forms.Label();
+			this.optionsButton = new System.Windows.Forms.Button();
+			this.removeButton = new System.Windows.Forms.Button();
+			this.IDB_ADDFILE = new System.Windows.Forms.Button();
+			this.browseButton = new System.Windows.Forms.Button();
+			this.folderTextBox = new System.Windows.Forms.TextBox();
+			this.moveUpButton = new System.Windows.Forms.Button();
+			this.extensionButton = new System.Windows.Forms.Button();
+			this.lblOutputPreset = new System.Windows.Forms.Label();
+			this.presetComboBox = new DVDVideoSoft.Controls.DoubleCombo();
+			this.fileListView = new DVDVideoSoft.Controls.SkinListView();
+			this.columnHeader1 = new System.Windows.Forms.ColumnHeader();
+			this.columnHeader2 = new System.Windows.Forms.ColumnHeader();
+			this.listContextMenu.SuspendLayout();
+			this.SuspendLayout();
+			// 
+			// addFileDialog
+			// 
+			this.addFileDialog.Multiselect = true;
+			// 
+			// listContextMenu
+			// 
+			this.listContextMenu.Items.AddRange(new System.Windows.Forms.ToolStripItem[] {
+				this.addFilesMenuItem,
+				this.toolStripSeparator1,
+				this.selectAllMenuItem,
+				this.refreshMenuItem,
+				this.selectionMenuItem,
+				this.toolStripSeparator2,
+				this.convertMenuItem,
+				this.toolStripSeparator3,
+				this.saveReportMenuItem,
+				this.addFromListMenuItem,
+				this.toolStripSeparator4,
+				this.contextMenuItem,
+				this.toolStripSeparator5,
+				this.extraMenuItem,
+				this.restartMenuItem,
+				this.loadMenuItem});
+			this.listContextMenu.Name = Loader.GetString(4478);
+			resources.ApplyResources(this.listContextMenu, Loader.GetString(4514));
+			this.listContextMenu.Opening += new System.ComponentModel.CancelEventHandler(this.OnFormClosing);
+			// 
+			// addFilesMenuItem
+			// 
+			this.addFilesMenuItem.Name = Loader.GetString(4550);
+			resources.ApplyResources(this.addFilesMenuItem, Loader.GetString(4586));
+			this.addFilesMenuItem.Click += new System.EventHandler(this.AddFilesFromDialog);
+			// 
+			// toolStripSeparator1
+			// 
+			this.toolStripSeparator1.Name = Loader.GetString(4622);
+			resources.ApplyResources(this.toolStripSeparator1, Loader.GetString(4664));
+			// 
+			// selectAllMenuItem
+			// 
+			this.selectAllMenuItem.Name = Loader.GetString(4706);
+			resources.ApplyResources(this.selectAllMenuItem, Loader.GetString(4744));
+			this.selectAllMenuItem.Click += new System.EventHandler(this.OnSelectAllClick);
+			// 
+			// refreshMenuItem
+			// 
+			this.refreshMenuItem.Name = Loader.GetString(4782);
+			resources.ApplyResources(this.refreshMenuItem, Loader.GetString(4814));
+			this.refreshMenuItem.Click += new System.EventHandler(this.RefreshSelectedItem);
+			// 
+			// selectionMenuItem
+			// 
+			this.selectionMenuItem.Name = Loader.GetString(4846);
+			resources.ApplyResources(this.selectionMenuItem, Loader.GetString(4884));
+			this.selectionMenuItem.Click += new System.EventHandler(this.OnListSelectionChanged);
+			// 
+			// toolStripSeparator2
+			// 
+			this.toolStripSeparator2.Name = Loader.GetString(4922);
+			resources.ApplyResources(this.toolStripSeparator2, Loader.GetString(4964));
+			// 
+			// convertMenuItem
+			// 
+			this.convertMenuItem.Name = Loader.GetString(5006);
+			resources.ApplyResources(this.convertMenuItem, Loader.GetString(5034));
+			this.convertMenuItem.Click += new System.EventHandler(this.OnConvertItemsClick);
+			// 
+			// toolStripSeparator3
+			// 
+			this.toolStripSeparator3.Name = Loader.GetString(5062);
+			resources.ApplyResources(this.toolStripSeparator3, Loader.GetString(5104));
+			// 
+			// saveReportMenuItem
+			// 
+			this.saveReportMenuItem.Name = Loader.GetString(5146);
+			resources.ApplyResources(this.saveReportMenuItem, Loader.GetString(5182));
+			this.saveReportMenuItem.Click += new System.EventHandler(this.SaveReportToFile);
+			// 
+			// addFromListMenuItem
+			// 
+			this.addFromListMenuItem.Name = Loader.GetString(5218);
+			resources.ApplyResources(this.addFromListMenuItem, Loader.GetString(5272));
+			this.addFromListMenuItem.Click += new System.EventHandler(this.OnAddFromListFile);
+			// 
+			// toolStripSeparator4
+			// 
+			this.toolStripSeparator4.Name = Loader.GetString(5326);
+			resources.ApplyResources(this.toolStripSeparator4, Loader.GetString(5368));
+			// 
+			// contextMenuItem
+			// 
+			this.contextMenuItem.Name = Loader.GetString(5410);
+			resources.ApplyResources(this.contextMenuItem, Loader.GetString(5456));
+			this.contextMenuItem.Click += new System.EventHandler(this.OnPlayerStateChanged);
+			// 
+			// toolStripSeparator5
+			// 
+			this.toolStripSeparator5.Name = Loader.GetString(5502);
+			resources.ApplyResources(this.toolStripSeparator5, Loader.GetString(5578));
+			// 
+			// extraMenuItem
+			// 
+			this.extraMenuItem.Name = Loader.GetString(5654);
+			resources.ApplyResources(this.extraMenuItem, Loader.GetString(5698));
+			// 
+			// restartMenuItem
+			// 
+			this.restartMenuItem.Name = Loader.GetString(5742);
+			resources.ApplyResources(this.restartMenuItem, Loader.GetString(5806));
+			this.restartMenuItem.Click += new System.EventHandler(this.OnRestartClick);
+			// 
+			// loadMenuItem
+			// 
+			this.loadMenuItem.Name = Loader.GetString(5870);
+			resources.ApplyResources(this.loadMenuItem, Loader.GetString(5934));
+			this.loadMenuItem.Click += new System.EventHandler(this.OnLoadComplete);
+			// 
+			// saveFileDialog
+			// 
+			this.saveFileDialog.DefaultExt = Loader.GetString(5998);
+			resources.ApplyResources(this.saveFileDialog, Loader.GetString(6010));
+			// 
+			// listFileDialog
+			// 
+			resources.ApplyResources(this.listFileDialog, Loader.GetString(6050));
+			// 
+			// refreshTimer
+			// 
+			this.refreshTimer.Tick += new System.EventHandler(this.OnTimerTick);
+			// 
+			// editPresetButton
+			// 
+			resources.ApplyResources(this.editPresetButton, Loader.GetString(6090));
+			this.editPresetButton.Name = Loader.GetString(6130);
+			this.toolTip.SetToolTip(this.editPresetButton, resources.GetString(Loader.GetString(6170)));
+			this.editPresetButton.UseVisualStyleBackColor = true;
+			this.editPresetButton.Click += new System.EventHandler(this.OnEditPreset);
+			// 
+			// mergeButton
+			// 
+			resources.ApplyResources(this.mergeButton, Loader.GetString(6226));
+			this.mergeButton.Name = Loader.GetString(6254);
+			this.toolTip.SetToolTip(this.mergeButton, resources.GetString(Loader.GetString(6282)));
+			this.mergeButton.UseVisualStyleBackColor = true;
+			this.mergeButton.Click += new System.EventHandler(this.OnRemoveSelected);
+			// 
+			// moveDownButton
+			// 
+			resources.ApplyResources(this.moveDownButton, Loader.GetString(6326));
+			this.moveDownButton.Name = Loader.GetString(6358);
+			this.toolTip.SetToolTip(this.moveDownButton, resources.GetString(Loader.GetString(6390)));
+			this.moveDownButton.UseVisualStyleBackColor = true;
+			this.moveDownButton.Click += new System.EventHandler(this.OnMoveSelectedItem);
+			// 
+			// IDB_OUTPUTPATH
+			// 
+			resources.ApplyResources(this.IDB_OUTPUTPATH, Loader.GetString(6438));
+			this.IDB_OUTPUTPATH.Name = Loader.GetString(6466);
+			this.toolTip.SetToolTip(this.IDB_OUTPUTPATH, resources.GetString(Loader.GetString(6494)));
+			this.IDB_OUTPUTPATH.UseVisualStyleBackColor = true;
+			this.IDB_OUTPUTPATH.Click += new System.EventHandler(this.OnBrowseFolderClick);
+			// 
+			// openFolderButton
+			// 
+			resources.ApplyResources(this.openFolderButton, Loader.GetString(6538));
+			this.openFolderButton.Name = Loader.GetString(6566);
+			this.toolTip.SetToolTip(this.openFolderButton, resources.GetString(Loader.GetString(6594)));
+			this.openFolderButton.UseVisualStyleBackColor = true;
+			this.openFolderButton.Click += new System.EventHandler(this.OnOpenOutputFolderClick);
+			// 
+			// pollTimer
+			// 
+			this.pollTimer.Tick += new System.EventHandler(this.OnStopTimer);
+			// 
+			// sizeLabel
+			// 
+			this.sizeLabel.BackColor = System.Drawing.Color.Transparent;
+			resources.ApplyResources(this.sizeLabel, Loader.GetString(6638));
+			this.sizeLabel.Name = Loader.GetString(6668);
+			// 
+			// categoryBox
+			// 
+			this.categoryBox.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
+			resources.ApplyResources(this.categoryBox, Loader.GetString(6698));
+			this.categoryBox.FormattingEnabled = true;
+			this.categoryBox.Name = Loader.GetString(6728);
+			this.categoryBox.Text = "";
+			this.categoryBox.SelectedIndexChanged += new System.EventHandler(this.OnIdleCheckButtons);
+			// 
+			// titleLabel
+			// 
+			resources.ApplyResources(this.titleLabel, Loader.GetString(6758));
+			this.titleLabel.BackColor = System.Drawing.Color.Transparent;
+			this.titleLabel.Name = Loader.GetString(6788);
+			// 
+			// pathLabel
+			// 
+			this.pathLabel.BackColor = System.Drawing.Color.Transparent;
+			resources.ApplyResources(this.pathLabel, Loader.GetString(6818));
+			this.pathLabel.Name = Loader.GetString(6848);
+			// 
+			// optionsButton
+			// 
+			resources.ApplyResources(this.optionsButton, Loader.GetString(6878));
+			this.optionsButton.Name = Loader.GetString(6908);
+			this.optionsButton.UseVisualStyleBackColor = true;
+			this.optionsButton.Click += new System.EventHandler(this.OnOptionsClick);
+			// 
+			// removeButton
+			// 
+			resources.ApplyResources(this.removeButton, Loader.GetString(6938));
+			this.removeButton.Name = Loader.GetString(6966);
+			this.removeButton.UseVisualStyleBackColor = true;
+			this.removeButton.Click += new System.EventHandler(this.RefreshSelectedItem);
+			// 
+			// IDB_ADDFILE
+			// 
+			this.IDB_ADDFILE.BackColor = System.Drawing.SystemColors.Control;
+			resources.ApplyResources(this.IDB_ADDFILE, Loader.GetString(6994));
+			this.IDB_ADDFILE.Name = Loader.GetString(7026);
+			this.IDB_ADDFILE.UseVisualStyleBackColor = true;
+			this.IDB_ADDFILE.Click += new System.EventHandler(this.AddFilesFromDialog);
+			// 
+			// browseButton
+			// 
+			resources.ApplyResources(this.browseButton, Loader.GetString(7058));
+			this.browseButton.Name = Loader.GetString(7088);
+			this.browseButton.UseVisualStyleBackColor = true;
+			this.browseButton.Click += new System.EventHandler(this.BeginConversion);
+			// 
+			// folderTextBox
+			// 
+			this.folderTextBox.BackColor = System.Drawing.SystemColors.Window;
+			resources.ApplyResources(this.folderTextBox, Loader.GetString(7118));
+			this.folderTextBox.Name = Loader.GetString(7154);
+			this.folderTextBox.KeyDown += new System.Windows.Forms.KeyEventHandler(this.OnOutputFolderKeyDown);
+			this.folderTextBox.Leave += new System.EventHandler(this.RestoreOutputFolder);
+			// 
+			// moveUpButton
+			// 
+			resources.ApplyResources(this.moveUpButton, Loader.GetString(7190));
+			this.moveUpButton.Name = Loader.GetString(7214);
+			this.moveUpButton.UseVisualStyleBackColor = true;
+			this.moveUpButton.Click += new System.EventHandler(this.OnConvertItemsClick);
+			// 
+			// extensionButton
+			// 
+			resources.ApplyResources(this.extensionButton, Loader.GetString(7238));
+			this.extensionButton.Name = Loader.GetString(7274);
+			this.extensionButton.UseVisualStyleBackColor = true;
+			this.extensionButton.Click += new System.EventHandler(this.OnExtensionChanged);
+			// 
+			// lblOutputPreset
+			// 
+			resources.ApplyResources(this.lblOutputPreset, Loader.GetString(7310));
+			this.lblOutputPreset.BackColor = System.Drawing.Color.Transparent;
+			this.lblOutputPreset.Name = Loader.GetString(7336);
+			// 
+			// presetComboBox
+			// 
+			this.presetComboBox.DrawMode = System.Windows.Forms.DrawMode.OwnerDrawVariable;
+			this.presetComboBox.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
+			this.presetComboBox.DynamicItemHeight = true;
+			resources.ApplyResources(this.presetComboBox, Loader.GetString(7362));
+			this.presetComboBox.FormattingEnabled = true;
+			this.presetComboBox.Line1Font = new System.Drawing.Font(Loader.GetString(7388), 8.1F);
+			this.presetComboBox.Line2Font = new System.Drawing.Font(Loader.GetString(7404), 7.9F);
+			this.presetComboBox.MaximumSize = new System.Drawing.Size(560, 0);
+			this.presetComboBox.Name = Loader.GetString(7420);
+			this.presetComboBox.PreciseHeight = 30;
+			// 
+			// fileListView
+			// 
+			this.fileListView.AllowDrop = true;
+			this.fileListView.Columns.AddRange(new System.Windows.Forms.ColumnHeader[] {
+				this.columnHeader1,
+				this.columnHeader2});
+			this.fileListView.ContextMenuStrip = this.listContextMenu;
+			this.fileListView.DrawBackgroundImage = true;
+			this.fileListView.FullRowSelect = true;
+			this.fileListView.HeaderStyle = System.Windows.Forms.ColumnHeaderStyle.None;
+			this.fileListView.HideSelection = false;
+			resources.ApplyResources(this.fileListView, Loader.GetString(7446));
+			this.fileListView.Name = Loader.GetString(7470);
+			this.fileListView.UseCompatibleStateImageBehavior = false;
+			this.fileListView.View = System.Windows.Forms.View.Details;
+			this.fileListView.SelectedIndexChanged += new System.EventHandler(this.OnRefreshTick);
+			this.fileListView.DragDrop += new System.Windows.Forms.DragEventHandler(this.OnFilesDropped);
+			this.fileListView.DragEnter += new System.Windows.Forms.DragEventHandler(this.OnDragEnter);
+			this.fileListView.MouseDown += new System.Windows.Forms.MouseEventHandler(this.OnListMouseDown);
+			// 
+			// columnHeader1
+			// 
+			resources.ApplyResources(this.columnHeader1, Loader.GetString(7494));
+			// 
+			// Main
+			// 
+			this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.None;
+			resources.ApplyResources(this, Loader.GetString(7524));
+			this.Controls.Add(this.sizeLabel);
+			this.Controls.Add(this.editPresetButton);
+			this.Controls.Add(this.presetComboBox);
+			this.Controls.Add(this.mergeButton);
+			this.Controls.Add(this.moveDownButton);
+			this.Controls.Add(this.categoryBox);
+			this.Controls.Add(this.titleLabel);
+			this.Controls.Add(this.pathLabel);
+			this.Controls.Add(this.optionsButton);
+			this.Controls.Add(this.fileListView);
+			this.Controls.Add(this.removeButton);
+			this.Controls.Add(this.IDB_ADDFILE);
+			this.Controls.Add(this.browseButton);
+			this.Controls.Add(this.folderTextBox);
+			this.Controls.Add(this.moveUpButton);
+			this.Controls.Add(this.IDB_OUTPUTPATH);
+			this.Controls.Add(this.openFolderButton);
+			this.Controls.Add(this.extensionButton);
+			this.Controls.Add(this.lblOutputPreset);
+			this.FormBorderStyle = System.Windows.Forms.FormBorderStyle.FixedDialog;
+			this.MaximizeBox = false;
+			this.Name = Loader.GetString(7538);
+			this.Activated += new System.EventHandler(this.OnActivated);
+			this.Load += new System.EventHandler(this.OnFormLoad);
+			this.listContextMenu.ResumeLayout(false);
+			this.ResumeLayout(false);
+			this.PerformLayout();
+		}
+
+		/// <summary>
+		/// Owns the context menu, both timers and the tooltip, so disposing this container disposes
+		/// them too.
+		/// </summary>
+		private System.ComponentModel.IContainer components;
+		private System.Windows.Forms.FolderBrowserDialog folderBrowser;
+		private System.Windows.Forms.OpenFileDialog addFileDialog;
+		private System.Windows.Forms.ContextMenuStrip listContextMenu;
+		private System.Windows.Forms.ToolStripMenuItem addFilesMenuItem;
+		private System.Windows.Forms.ToolStripSeparator toolStripSeparator1;
+		private System.Windows.Forms.ToolStripMenuItem selectAllMenuItem;
+		private System.Windows.Forms.ToolStripMenuItem refreshMenuItem;
+		private System.Windows.Forms.ToolStripMenuItem selectionMenuItem;
+		private System.Windows.Forms.ToolStripSeparator toolStripSeparator2;
+		private System.Windows.Forms.ToolStripMenuItem convertMenuItem;
+		private System.Windows.Forms.ToolStripSeparator toolStripSeparator3;
+		private System.Windows.Forms.ToolStripMenuItem saveReportMenuItem;
+		private System.Windows.Forms.ToolStripMenuItem addFromListMenuItem;
+		private System.Windows.Forms.ToolStripSeparator toolStripSeparator4;
+		private System.Windows.Forms.ToolStripMenuItem contextMenuItem;
+		private System.Windows.Forms.ToolStripSeparator toolStripSeparator5;
+		private System.Windows.Forms.ToolStripMenuItem extraMenuItem;
+		private System.Windows.Forms.ToolStripMenuItem restartMenuItem;
+		private System.Windows.Forms.ToolStripMenuItem loadMenuItem;
+		private System.Windows.Forms.SaveFileDialog saveFileDialog;
+		private System.Windows.Forms.OpenFileDialog listFileDialog;
+		/// <summary>
+		/// No Interval or Enabled is set here, so this timer starts disabled with the 100 ms
+		/// default until code starts it.
+		/// </summary>
+		private System.Windows.Forms.Timer refreshTimer;
+		private System.Windows.Forms.ToolTip toolTip;
+		private System.Windows.Forms.Button editPresetButton;
+		private System.Windows.Forms.Button mergeButton;
+		private System.Windows.Forms.Button moveDownButton;
+		private System.Windows.Forms.Button IDB_OUTPUTPATH;
+		private System.Windows.Forms.Button openFolderButton;
+		/// <summary>
+		/// Same defaults as refreshTimer: disabled, 100 ms, until started.
+		/// </summary>
+		private System.Windows.Forms.Timer pollTimer;
+		private System.Windows.Forms.Label sizeLabel;
+		private System.Windows.Forms.ComboBox categoryBox;
+		private System.Windows.Forms.Label titleLabel;
+		private System.Windows.Forms.Label pathLabel;
+		private System.Windows.Forms.Button optionsButton;
+		private System.Windows.Forms.Button removeButton;
+		private System.Windows.Forms.Button IDB_ADDFILE;
+		private System.Windows.Forms.Button browseButton;
+		private System.Windows.Forms.TextBox folderTextBox;
+		private System.Windows.Forms.Button moveUpButton;
+		private System.Windows.Forms.Button extensionButton;
+		private System.Windows.Forms.Label lblOutputPreset;
+		/// <summary>
+		/// Owner-drawn with variable height and two line fonts. A MaximumSize height of 0 leaves
+		/// the height unbounded while capping the width at 560.
+		/// </summary>
+		private DVDVideoSoft.Controls.DoubleCombo presetComboBox;
+		private DVDVideoSoft.Controls.SkinListView fileListView;
+		private System.Windows.Forms.ColumnHeader columnHeader1;
+		private System.Windows.Forms.ColumnHeader columnHeader2;
+	}
+}
