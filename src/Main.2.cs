@@ -111,7 +111,7 @@ namespace FreeVideoToApp
             // than from the previous run.
             elapsedTicks = 0;
             tickLimit = limit;
-            ygIyrtA9aW.Enabled = true;
+            refreshTimer.Enabled = true;
         }
 
         [MethodImplAttribute(MethodImplOptions.NoInlining)]
@@ -187,8 +187,8 @@ namespace FreeVideoToApp
             try {
                 mergeButton.Image = new Bitmap(typeof(Main).Assembly.GetManifestResourceStream(Loader.GetString(1464)));
                 moveDownButton.Image = new Bitmap(typeof(Main).Assembly.GetManifestResourceStream(Loader.GetString(1530)));
-                lthyJtcZ9M.Image = new Bitmap(typeof(Main).Assembly.GetManifestResourceStream(Loader.GetString(1600)));
-                uTxyQPJCZs.Image = new Bitmap(typeof(Main).Assembly.GetManifestResourceStream(Loader.GetString(1698)));
+                IDB_OUTPUTPATH.Image = new Bitmap(typeof(Main).Assembly.GetManifestResourceStream(Loader.GetString(1600)));
+                editPresetButton.Image = new Bitmap(typeof(Main).Assembly.GetManifestResourceStream(Loader.GetString(1698)));
             } catch {
             }
 

@@ -1,12 +1,12 @@
 using System;
 using System.IO;
 using System.Windows.Forms;
-using AlnoZa.AppFx;
-using AlnoZa.AppFxApi;
-using AlnoZa.Controls;
-using AlnoZa.PresetEditor;
-using AlnoZa.Utils;
-using AlnoZa.VideoUtils;
+using DVDVideoSoft.AppFx;
+using DVDVideoSoft.AppFxApi;
+using DVDVideoSoft.Controls;
+using DVDVideoSoft.PresetEditor;
+using DVDVideoSoft.Utils;
+using DVDVideoSoft.VideoUtils;
 using Platform.Interop;
 
 namespace FreeVideoToApp 
@@ -200,7 +200,7 @@ namespace FreeVideoToApp
 			// The handler is detached while the list is refilled so repopulating the categories
 			// does not fire category changes.
 			categoryBox.SelectedIndexChanged -= new System.EventHandler(OnCategoryChanged);
-			FillCategoryList();
+			ReloadCategories();
 			categoryBox.SelectedIndexChanged += new System.EventHandler(OnCategoryChanged);
 			if (fileListHelper.Initialized) {
 				fileListHelper.SetBorderless(themeLoader.IsBorderless);

@@ -4,10 +4,9 @@ using System.IO;
 using System.Windows.Forms;
 using DVDVideoSoft.AppFx;
 using DVDVideoSoft.AppFxApi;
-using DVDVideoSoft.AppFxApi.Defs;
+using static DVDVideoSoft.AppFxApi.Defs;
 using DVDVideoSoft.Utils;
 using DVDVideoSoft.VideoUtils;
-using Log = DVDVideoSoft.AppFx.LocalizableForm.Log;
 
 namespace FreeVideoToApp
 {
@@ -338,7 +337,7 @@ namespace FreeVideoToApp
                 {
                     return;
                 }
-                categoryBox.SelectedIndex = GetCategoryIndex(p.Category);
+                categoryBox.SelectedIndex = IndexOfCategory(p.Category);
                 i = presetComboBox.IndexOf(p);
             }
 

@@ -1,9 +1,6 @@
 using DVDVideoSoft.AppFx;
 using DVDVideoSoft.AppFxApi;
-using DVDVideoSoft.AppFxApi.Defs;
-using DVDVideoSoft.AppFxApi.Profile;
-using DVDVideoSoft.AppFxApi.UI;
-using DVDVideoSoft.AppFxApi.Video;
+using static DVDVideoSoft.AppFxApi.Defs;
 using DVDVideoSoft.AVConverter;
 using DVDVideoSoft.Controls;
 using DVDVideoSoft.DialogForms;
@@ -92,7 +89,7 @@ namespace FreeVideoToApp
 		[MethodImpl (MethodImplOptions.NoInlining)]
 		private void OnCategoryChanged (object sender, EventArgs args)
 		{
-			onFileFormatChanged ((sender as ComboBox).SelectedIndex);
+			FillPresets ((sender as ComboBox).SelectedIndex);
 
 			// Persisted so the category can be restored next session.
 			configProps.Set (LastCategoryIndex_PN, (sender as ComboBox).SelectedIndex);
@@ -283,7 +280,7 @@ namespace FreeVideoToApp
 			{
 				presets = presetEditor.Presets;
 				presets.Save ();
-				onFileFormatChanged (categoryBox.SelectedIndex);
+				FillPresets (categoryBox.SelectedIndex);
 
 				categoryBox.Items.Clear ();
 				foreach (string presetCategory in presets.Categories)

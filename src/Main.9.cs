@@ -116,7 +116,7 @@ namespace FreeVideoToApp
         // bottom and the preset combo height set to 34.
         if (mainForm.dpiX > 96f)
         {
-          mainForm.listPanel.Height = mainForm.categoryBox.Top + mainForm.categoryBox.Height - mainForm.listPanel.Top + 1;
+          mainForm.fileListView.Height = mainForm.categoryBox.Top + mainForm.categoryBox.Height - mainForm.fileListView.Top + 1;
           mainForm.presetComboBox.PreciseHeight = 34;
         }
       }
@@ -153,6 +153,31 @@ namespace FreeVideoToApp
         firstColumn.Width = initialDimensions[firstColumn.ToString()];
       }
 
+      public bool HideCategories
+      {
+        set { ArrangeControls(value); }
+      }
+
+      public void Refresh()
+      {
+        UpdateBackgroundImage();
+      }
+
+      public void ResetDragMode()
+      {
+        UpdateBackgroundImage();
+      }
+
+      public void SetBorderless(bool borderless)
+      {
+        AdjustOnThemeChange(borderless);
+      }
+
+      public void SetBusy(bool busy)
+      {
+        mainForm.UseWaitCursor = busy;
+      }
+
       public void ArrangeControls(bool hideCategory)
       {
         if (savedLeft == 0)
@@ -173,7 +198,7 @@ namespace FreeVideoToApp
         if (!hideCategory)
           return;
 
-        mainForm.categoryLabel.Visible = false;
+        mainForm.titleLabel.Visible = false;
         mainForm.categoryBox.Visible = false;
         // Widens the combo by the gap between its left edge and the hidden category box, then
         // moves it onto that box's left edge. Example: combo at 300, box at 200, stored width 150

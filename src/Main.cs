@@ -31,7 +31,7 @@ namespace FreeVideoToApp
         avConverter = new DVDVideoSoft.AVConverter.AVConverter(Log);
         avConverter.Init(CreateTagsWriter(), sourcePath, false);
         avConverter.ProgressChanged += OnConversionProgressChanged;
-        avConverter.Complete += avConverter_Complete;
+        avConverter.Complete += OnConversionCompleted;
         avConverter.ItemProcessed += OnItemProcessed;
         avConverter.ProceedToNextItem += OnProceedToNextItem;
         // The converter is told the client is ready only once the progress window is shown, so its

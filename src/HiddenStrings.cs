@@ -1,0 +1,35 @@
+// Stand-ins for the loader that hides the program's own strings and resource names. Nothing is
+// decoded: each id is answered with its own key (its decimal digits), and every resource, setting
+// and text keyed by a hidden name is keyed by that key.
+namespace Platform.Interop
+{
+  internal static class Loader
+  {
+    internal static string GetString(int id)
+    {
+      return id.ToString(System.Globalization.CultureInfo.InvariantCulture);
+    }
+  }
+}
+
+namespace ResourceLookup
+{
+  internal static class ResourceNames
+  {
+    internal static string aw(int id)
+    {
+      return id.ToString(System.Globalization.CultureInfo.InvariantCulture);
+    }
+  }
+}
+
+namespace a
+{
+  internal static class ZNA92hmoxNre8vigoc
+  {
+    /// <summary>The loader's start-up hook: with nothing hidden to unpack, it has nothing to start.</summary>
+    internal static void XD1ynrXzOmQX2()
+    {
+    }
+  }
+}
