@@ -236,18 +236,18 @@ namespace FreeVideoToApp
         //     Remove selected items from listview.
         private void RefreshSelectedItem(object sender, EventArgs e)
         {
-            fileListView.BeginUpdate();
-
             // The count is read before the loop, because each Remove shrinks SelectedItems. Every
             // pass therefore takes entry 0 until the captured count is used up.
             int iSelected = fileListView.SelectedItems.Count;
 
-            // This return comes after BeginUpdate, so EndUpdate is not called for an empty
-            // selection.
+            // This return comes before BeginUpdate, so an empty selection never leaves the list
+            // frozen without its EndUpdate.
             if (iSelected < 1)
             {
                 return;
             }
+
+            fileListView.BeginUpdate();
 
             int iIndex = fileListView.SelectedItems[0].Index;
 

@@ -80,7 +80,8 @@ namespace DVDVideoSoft.Controls
             {
                 Color color = (e.State & DrawItemState.Selected) != 0 ? SystemColors.HighlightText : ForeColor;
                 float y = e.Bounds.Top + 1;
-                for (int line = 0; line < item.Rows.Count && line < 2; line++)
+                // A box too low for both lines (the closed box) shows the first line alone.
+                for (int line = 0; line < item.Rows.Count && line < 2 && (line == 0 || y + FontOf(line).Height <= e.Bounds.Bottom); line++)
                 {
                     TextRenderer.DrawText(e.Graphics, item.Rows[line].Text, FontOf(line), new Point(e.Bounds.Left + 2, (int)y), color);
                     y += FontOf(line).Height;

@@ -69,12 +69,19 @@ namespace FreeVideoToApp.Tests
             }
         }
 
+        /// <summary>Lets the window's timers run, as the user's next click would.</summary>
+        public static void Settle(int ms = 300)
+        {
+            var watch = Stopwatch.StartNew();
+            PumpUntil(() => watch.ElapsedMilliseconds > ms);
+        }
+
         public static Main ShowMain()
         {
             var main = new Main();
             main.Show();
             PumpUntil(() => main.Visible);
-            Application.DoEvents();
+            Settle();
             return main;
         }
 
@@ -135,7 +142,7 @@ namespace FreeVideoToApp.Tests
                 ((Button)control).PerformClick();
             else
                 ((ToolStripItem)control).PerformClick();
-            Application.DoEvents();
+            Settle();
         }
     }
 }
