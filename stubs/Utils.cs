@@ -117,11 +117,11 @@ namespace DVDVideoSoft.Utils
         /// <summary>Plain stand-in: no sound device here, so the sound asked for is recorded and logged.</summary>
         public static void PlayFinishSound(FinishSound sound)
         {
-            LastFinishSound = sound;
+            SoundsAsked.Add(sound);
             DVDVideoSoft.AppFx.LocalizableForm.Log.Info("Finish sound: " + sound);
         }
 
-        public static FinishSound? LastFinishSound { get; private set; }
+        public static readonly List<FinishSound> SoundsAsked = new List<FinishSound>();
 
         /// <summary>Plain stand-in: never powers the machine off; it records and logs the request.</summary>
         public static void Shutdown(bool force, bool allowCancel)

@@ -70,9 +70,9 @@ namespace FreeVideoToApp.Tests
             });
         }
 
-        public static string Probe(string path, string entries)
+        public static string Probe(string path, string options)
         {
-            var info = new ProcessStartInfo("ffprobe", "-v error -show_entries " + entries + " -of default=nw=1:nk=1 \"" + path + "\"") { UseShellExecute = false, RedirectStandardOutput = true };
+            var info = new ProcessStartInfo("ffprobe", "-v error " + options + " -of csv=p=0 \"" + path + "\"") { UseShellExecute = false, RedirectStandardOutput = true };
             using (Process p = Process.Start(info))
                 return p.StandardOutput.ReadToEnd().Trim();
         }

@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Concurrent;
+using System.Threading.Tasks;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
@@ -29,32 +31,48 @@ namespace FreeVideoToApp.Tests
                 File.Delete(file);
         }
 
-        public static void Run(Action body)
+        static readonly BlockingCollection<Tuple<Action, TaskCompletionSource<bool>>> work = new BlockingCollection<Tuple<Action, TaskCompletionSource<bool>>>();
+
+        /// <summary>One window thread for the whole run: Mono posts every synchronization context's work to the first one.</summary>
+        static readonly Thread thread = StartThread();
+
+        static Thread StartThread()
         {
-            Exception error = null;
-            var thread = new Thread(() =>
+            var windowThread = new Thread(() =>
             {
-                try
+                SynchronizationContext.SetSynchronizationContext(new WindowsFormsSynchronizationContext());
+                foreach (Tuple<Action, TaskCompletionSource<bool>> item in work.GetConsumingEnumerable())
                 {
-                    SynchronizationContext.SetSynchronizationContext(new WindowsFormsSynchronizationContext());
-                    body();
-                }
-                catch (Exception ex)
-                {
-                    error = ex;
-                }
-                finally
-                {
-                    foreach (Form form in Application.OpenForms.Cast<Form>().ToArray())
-                        form.Dispose();
+                    try
+                    {
+                        item.Item1();
+                        item.Item2.SetResult(true);
+                    }
+                    catch (Exception ex)
+                    {
+                        item.Item2.SetException(ex);
+                    }
+                    finally
+                    {
+                        foreach (Form form in Application.OpenForms.Cast<Form>().ToArray())
+                            form.Dispose();
+                    }
                 }
             });
-            thread.SetApartmentState(ApartmentState.STA);
-            thread.Start();
-            if (!thread.Join(TimeSpan.FromMinutes(3)))
+            windowThread.SetApartmentState(ApartmentState.STA);
+            windowThread.IsBackground = true;
+            windowThread.Start();
+            return windowThread;
+        }
+
+        public static void Run(Action body)
+        {
+            var done = new TaskCompletionSource<bool>();
+            work.Add(Tuple.Create(body, done));
+            if (!((IAsyncResult)done.Task).AsyncWaitHandle.WaitOne(TimeSpan.FromMinutes(3)) || thread == null)
                 throw new TimeoutException("The window thread did not end");
-            if (error != null)
-                ExceptionDispatchInfo.Capture(error).Throw();
+            if (done.Task.Exception != null)
+                ExceptionDispatchInfo.Capture(done.Task.Exception.InnerException).Throw();
         }
 
         public static void PumpUntil(Func<bool> done, int timeoutMs = 30000)
