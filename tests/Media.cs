@@ -19,6 +19,7 @@ namespace FreeVideoToApp.Tests
 
         static string Ffmpeg(string dir, string name, string input)
         {
+            Directory.CreateDirectory(dir);
             string path = Path.Combine(dir, name);
             using (Process p = Process.Start(new ProcessStartInfo("ffmpeg", "-v error -y " + input + " \"" + path + "\"") { UseShellExecute = false }))
                 p.WaitForExit();
