@@ -35,8 +35,8 @@ namespace DVDVideoSoft.AppFx
             DialogLayout.AddRow(table, "Theme:", themeBox);
             DialogLayout.AddRow(table, "", shutdownBox);
             DialogLayout.AddRow(table, "", playlistBox);
-            var updates = DialogLayout.AddRow(table, "Version:", new Button { Text = "Check for updates" });
-            table.Controls.Add(versionLabel);
+            var updates = DialogLayout.AddRow(table, "Updates:", new Button { Text = "Check for updates" });
+            DialogLayout.AddRow(table, "Version:", versionLabel);
             DialogLayout.AddButtons(this, table, "OK", "Cancel");
             updates.Click += (s, e) => CheckUpdatesClicked?.Invoke(this, EventArgs.Empty);
         }

@@ -30,7 +30,7 @@ namespace FreeVideoToApp.Tests
                 Main main = Ui.ShowMain();
                 TypeFolder(main, folder);
                 Assert.True(Directory.Exists(folder));
-                Assert.Equal(folder, Registry.CurrentUser.OpenSubKey(@"Software\FreeVideoToApp").GetValue("LastOutputFolder"));
+                Assert.Equal(folder, Registry.GetValue(@"HKEY_CURRENT_USER\Software\FreeVideoToApp", "LastOutputFolder", null));
                 TypeFolder(main, "relative/dir");
                 Assert.Equal(folder, Ui.Get<TextBox>(main, "folderTextBox").Text);
                 main.Close();

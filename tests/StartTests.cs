@@ -97,7 +97,7 @@ namespace FreeVideoToApp.Tests
                 Ui.Get<ComboBox>(main, "categoryBox").SelectedIndex = 1;
                 Assert.Equal(new[] { "MP4 640x360|MPEG-4 video, 640 x 360", "AVI 320x240|AVI video, 320 x 240" }, PresetNames(main));
                 main.Close();
-                Assert.Equal(1, Registry.CurrentUser.OpenSubKey(@"Software\FreeVideoToApp").GetValue("LastCategoryIndex"));
+                Assert.Equal(1, Registry.GetValue(@"HKEY_CURRENT_USER\Software\FreeVideoToApp", "LastCategoryIndex", null));
 
                 main = Ui.ShowMain();
                 Assert.Equal(1, Ui.Get<ComboBox>(main, "categoryBox").SelectedIndex);
