@@ -201,8 +201,8 @@ namespace FreeVideoToApp
         private void OnPlayerStateChanged(object e, EventArgs arg)
         {
             // This reads SelectedIndices[0] and expects at least one item to be selected. The
-            // item's Tag holds the input file path.
-            string infile = (string) fileListView.Items[fileListView.SelectedIndices[0]].Tag;
+            // item's Text holds the input file path.
+            string infile = fileListView.Items[fileListView.SelectedIndices[0]].Text;
             bool isAudio = !VideoDefs.IsVideoFormat(infile);
             if (isAudio)
             {

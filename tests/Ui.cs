@@ -27,7 +27,8 @@ namespace FreeVideoToApp.Tests
             Registry.CurrentUser.DeleteSubKeyTree(@"Software\FreeVideoToApp", false);
             if (Directory.Exists(RoamingDir))
                 Directory.Delete(RoamingDir, true);
-            foreach (string file in Directory.GetFiles(Path.GetDirectoryName(Path.GetDirectoryName(RoamingDir)), "FreeVideoToApp*"))
+            string userDir = Path.GetDirectoryName(Path.GetDirectoryName(RoamingDir));
+            foreach (string file in Directory.Exists(userDir) ? Directory.GetFiles(userDir, "FreeVideoToApp*") : new string[0])
                 File.Delete(file);
         }
 
