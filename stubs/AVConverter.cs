@@ -175,10 +175,9 @@ namespace DVDVideoSoft.AVConverter
             var set = new TrackSet();
             foreach (int i in StreamIndices(Probe, "audio"))
             {
-                string codec, language;
+                string codec;
                 Probe.TryGetValue("streams.stream." + i + ".codec_name", out codec);
-                Probe.TryGetValue("streams.stream." + i + ".tags.language", out language);
-                set.Tracks.Add(new TrackSet.BasicTrackInfo { Index = i, Codec = codec, Language = language });
+                set.Tracks.Add(new TrackSet.BasicTrackInfo { Index = i, Codec = codec });
             }
             return set;
         }

@@ -17,18 +17,16 @@ namespace DVDVideoSoft.Controls
     /// <summary>One line of the progress window.</summary>
     public class ProcessingString
     {
-        public enum StringKind { Text, InProgress, Success }
+        public enum StringKind { InProgress, Success }
 
         public ProcessingString(string text, Color color)
         {
-            Kind = StringKind.Text;
             Text = text;
             Color = color;
         }
 
         public ProcessingString(StringKind kind)
         {
-            Kind = kind;
             Text = kind == StringKind.Success ? CommonData.ConversionCompleteSuccessful : CommonData.ConversionProgress;
             Color = kind == StringKind.Success ? Color.Green : SystemColors.GrayText;
             if (kind == StringKind.Success)
@@ -40,7 +38,6 @@ namespace DVDVideoSoft.Controls
             Icon = icon;
         }
 
-        public StringKind Kind { get; private set; }
         public string Text { get; private set; }
         public Color Color { get; private set; }
         public FormProgress.CommonIcons Icon { get; private set; }

@@ -24,7 +24,6 @@ namespace DVDVideoSoft.Utils
         {
             public int Index;
             public string Codec;
-            public string Language;
         }
 
         public List<BasicTrackInfo> Tracks = new List<BasicTrackInfo>();

@@ -41,11 +41,12 @@ namespace DVDVideoSoft.VideoUtils
 
         public bool Initialized { get; private set; }
 
+        /// <summary>Ready once TagLibSharp, which does the work, can be loaded.</summary>
         public void Init(string sourcePath)
         {
             try
             {
-                Initialized = typeof(TagLib.File).Assembly != null;
+                Initialized = TagLib.SupportedMimeType.AllExtensions.Any();
             }
             catch (Exception)
             {
