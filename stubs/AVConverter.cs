@@ -226,6 +226,8 @@ namespace DVDVideoSoft.AVConverter
 
         BasicErrorInfo ConvertItem(ConversionItem item, Preset preset, int index, int count)
         {
+            if (string.IsNullOrEmpty(preset.Extension))
+                return new BasicErrorInfo(index, new MediaConvertionException((int)VideoDefs.DVSConverterError.INVALID_PRESET, "The preset names no format"));
             string ext = "." + preset.Extension.TrimStart('.');
             string temp = Path.Combine(Directory.Exists(tempPath) ? tempPath : Path.GetTempPath(), "~" + Guid.NewGuid().ToString("N") + ext);
             try

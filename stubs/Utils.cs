@@ -31,7 +31,7 @@ namespace DVDVideoSoft.Utils
 
     public static class VideoDefs
     {
-        public enum DVSConverterError { NO_ERROR, INVALID_PRESET, CANNOT_OPEN_INPUT, CONVERSION_FAILED }
+        public enum DVSConverterError { INVALID_PRESET, CONVERSION_FAILED }
 
         public static readonly string[] VideoExtensions = { "avi", "mp4", "m4v", "mkv", "mov", "wmv", "flv", "webm", "mpg", "mpeg", "3gp", "ts", "vob" };
         static readonly string[] TaggableExtensions = { "mp3", "m4a", "mp4", "m4v", "ogg", "flac", "wma" };

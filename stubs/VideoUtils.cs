@@ -98,7 +98,7 @@ namespace DVDVideoSoft.VideoUtils
 
     public static class AudioFormat
     {
-        public enum ID { MP3, M4A, OGG, WAV, FLAC, WMA }
+        public enum ID { MP3 }
 
         public static string GetFormatExt(ID id) { return id.ToString().ToLowerInvariant(); }
     }

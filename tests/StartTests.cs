@@ -88,6 +88,28 @@ namespace FreeVideoToApp.Tests
         }
 
         [Fact]
+        public void WithoutPresetsToCopyTheStartStopsAndSaysSo()
+        {
+            Ui.Fresh();
+            string message = null;
+            File.Move(Ui.AppDir + "Presets.xml", Ui.AppDir + "Presets.xml.away");
+            try
+            {
+                Ui.Run(() =>
+                {
+                    Media.AnswerMessageBox(m => message = m);
+                    Ui.Call(StartupHelper, "StartApplication");
+                    Assert.DoesNotContain(Application.OpenForms.Cast<Form>(), f => f is Main);
+                });
+            }
+            finally
+            {
+                File.Move(Ui.AppDir + "Presets.xml.away", Ui.AppDir + "Presets.xml");
+            }
+            Assert.Equal(DVDVideoSoft.Resources.CommonData.FailedToLoadPresets, message);
+        }
+
+        [Fact]
         public void ChosenCategoryFillsThePresetsAndComesBackAfterARestart()
         {
             Ui.Fresh();
