@@ -42,7 +42,7 @@ namespace FreeVideoToApp
         private bool? itunesInstalled;
         private bool visualStylesDisabled;
         private ItemListModel fileListHelper;
-        /// <summary>False lets the user type a name template of his own.</summary>
+        /// <summary>False lets the user type a name template of their own.</summary>
         private readonly bool fixNameTemplates = false;
         /// <summary>Plays the selected row's file (list menu).</summary>
         private readonly AudioPlayer lkbexDw7OG = new AudioPlayer();

@@ -77,7 +77,7 @@ namespace DVDVideoSoft.AVConverter
         Dictionary<string, string> probe;
         List<BasicErrorInfo> errorInfos = new List<BasicErrorInfo>();
         volatile bool cancelled;
-        Process running;
+        volatile Process running;
         string[] formats, codecs, extensions;
 
         public event ProgressChangedEventHandler ProgressChanged;

@@ -122,7 +122,6 @@ namespace DVDVideoSoft.AppFx
             using (Graphics g = Graphics.FromImage(bitmap))
                 dpiX = g.DpiX;
             visualStylesEnabled = Application.RenderWithVisualStyles;
-            SystemEvents.UserPreferenceChanged += OnUserPreferenceChanged;
 
             if (!CheckForPrerequisites())
                 throw new CaughtAndHandledException("Prerequisites are missing");
@@ -131,6 +130,7 @@ namespace DVDVideoSoft.AppFx
                 MessageBox.Show(CommonData.FailedToLoadPresets, Programs.GetHumanName(appAsmName), MessageBoxButtons.OK, MessageBoxIcon.Error);
                 throw new CaughtAndHandledException(CommonData.FailedToLoadPresets);
             }
+            SystemEvents.UserPreferenceChanged += OnUserPreferenceChanged;
         }
 
         string UserDir(Environment.SpecialFolder folder)
