@@ -31,25 +31,6 @@ namespace FreeVideoToApp.Tests
             return main;
         }
 
-        static string[] Lines(Form progress)
-        {
-            return progress.Controls.OfType<ListBox>().Single().Items.Cast<object>().Select(o => o.ToString()).ToArray();
-        }
-
-        /// <summary>Presses Convert and hands on the progress window's lines once the work is done.</summary>
-        static string[] Convert(Main main)
-        {
-            string[] lines = null;
-            Ui.When(f => f is FormProgress && ((FormProgress)f).DisplayMode == ProgressDisplayMode.Completed, f =>
-            {
-                lines = Lines(f);
-                f.Controls.OfType<FlowLayoutPanel>().Single().Controls.OfType<Button>().First().PerformClick();
-            });
-            Ui.Click(main, "browseButton");
-            Ui.PumpUntil(() => lines != null);
-            return lines;
-        }
-
         /// <summary>The output of the list's row, which must be in the output folder.</summary>
         static string Output(Main main, int row)
         {
@@ -66,7 +47,7 @@ namespace FreeVideoToApp.Tests
             {
                 Main main = WithFiles(0, a, b);
                 int sounds = Functions.SoundsAsked.Count;
-                string[] lines = Convert(main);
+                string[] lines = Media.Convert(main);
                 Assert.Equal(new[] { a, b, CommonData.ConversionCompleteSuccessful }, lines);
                 Assert.Equal(FinishSoundSuccess(), Functions.SoundsAsked.Skip(sounds).Single());
                 Assert.Equal("mp3", Media.Probe(Output(main, 0), "-show_entries stream=codec_name"));
@@ -74,7 +55,7 @@ namespace FreeVideoToApp.Tests
 
                 Ui.Get<ComboBox>(main, "categoryBox").SelectedIndex = 1;
                 Ui.Get<ComboBox>(main, "presetComboBox").SelectedIndex = 1;
-                Convert(main);
+                Media.Convert(main);
                 Assert.Equal("320,240", Media.Probe(Output(main, 1), "-select_streams v -show_entries stream=width,height"));
                 Assert.Equal("avi", Media.Probe(Output(main, 0), "-show_entries format=format_name"));
                 main.Close();
@@ -91,13 +72,13 @@ namespace FreeVideoToApp.Tests
             {
                 Main main = WithFiles(0, good, bad);
                 File.WriteAllText(bad, "broken now");
-                string[] lines = Convert(main);
+                string[] lines = Media.Convert(main);
                 Assert.Equal(new[] { good, bad, CommonData.SomeFilesWereNotProcessed }, lines);
                 Assert.True(File.Exists(Output(main, 0)));
                 Assert.Equal(Functions.FinishSound.Stopped, Functions.SoundsAsked.Last());
 
                 File.WriteAllText(good, "broken too");
-                Assert.Equal(new[] { good, bad, CommonData.ConversionFailed }, Convert(main));
+                Assert.Equal(new[] { good, bad, CommonData.ConversionFailed }, Media.Convert(main));
                 main.Close();
             });
         }

@@ -90,8 +90,7 @@ namespace FreeVideoToApp.Tests
                 format.Controls[0].Controls.OfType<ComboBox>().Single().Text = "<name>-out";
                 format.Controls[0].Controls.OfType<FlowLayoutPanel>().Single().Controls.OfType<Button>().First(x => x.Text == "OK").PerformClick();
 
-                Ui.When(f => f is DVDVideoSoft.Controls.FormProgress && ((DVDVideoSoft.Controls.FormProgress)f).DisplayMode == DVDVideoSoft.Controls.ProgressDisplayMode.Completed, f => f.Close());
-                Ui.Click(main, "browseButton");
+                Media.Convert(main);
                 string[] outputs = Ui.Get<ListView>(main, "fileListView").Items.Cast<ListViewItem>().Select(i => Path.GetFileName(((ConversionItem)i.Tag).OutFileName.Replace('\\', '/'))).ToArray();
                 Assert.Equal(new[] { "song-out.mp3", "song-out_1.mp3" }, outputs);
                 Assert.True(File.Exists(Path.Combine(dir, "out2030", "song-out_1.mp3")));

@@ -71,6 +71,25 @@ namespace FreeVideoToApp.Tests
             });
         }
 
+        static string[] Lines(Form progress)
+        {
+            return progress.Controls.OfType<ListBox>().Single().Items.Cast<object>().Select(o => o.ToString()).ToArray();
+        }
+
+        /// <summary>Presses Convert and hands on the progress window's lines once the work is done.</summary>
+        public static string[] Convert(Main main)
+        {
+            string[] lines = null;
+            Ui.When(f => f is DVDVideoSoft.Controls.FormProgress && ((DVDVideoSoft.Controls.FormProgress)f).DisplayMode == DVDVideoSoft.Controls.ProgressDisplayMode.Completed, f =>
+            {
+                lines = Lines(f);
+                f.Controls.OfType<FlowLayoutPanel>().Single().Controls.OfType<Button>().First().PerformClick();
+            });
+            Ui.Click(main, "browseButton");
+            Ui.PumpUntil(() => lines != null);
+            return lines;
+        }
+
         public static string Probe(string path, string options)
         {
             var info = new ProcessStartInfo("ffprobe", "-v error " + options + " -of csv=p=0 \"" + path + "\"") { UseShellExecute = false, RedirectStandardOutput = true };

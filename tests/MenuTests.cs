@@ -46,8 +46,7 @@ namespace FreeVideoToApp.Tests
                 Ui.Settle();
                 EditTags(main, "OK", "Some Artist", "Some Title");
                 EditTags(main, "Cancel", "Other", "Other");
-                Ui.When(f => f is FormProgress && ((FormProgress)f).DisplayMode == ProgressDisplayMode.Completed, f => f.Close());
-                Ui.Click(main, "browseButton");
+                Media.Convert(main);
                 foreach (ListViewItem item in Ui.Get<ListView>(main, "fileListView").Items)
                 {
                     using (TagLib.File file = TagLib.File.Create(((ConversionItem)item.Tag).OutFileName))

@@ -67,8 +67,7 @@ namespace FreeVideoToApp.Tests
                 Assert.Equal("MP4 480x270", Selected(main));
                 Media.AnswerFileDialog(video);
                 Ui.Click(main, "IDB_ADDFILE");
-                Ui.When(f => f is FormProgress && ((FormProgress)f).DisplayMode == ProgressDisplayMode.Completed, f => f.Close());
-                Ui.Click(main, "browseButton");
+                Media.Convert(main);
                 string output = ((ConversionItem)Ui.Get<ListView>(main, "fileListView").Items[0].Tag).OutFileName;
                 Assert.Equal("480,270", Media.Probe(output, "-select_streams v -show_entries stream=width,height"));
                 main.Close();
