@@ -356,6 +356,7 @@ namespace FreeVideoToApp
             if (folderBrowser.ShowDialog() == DialogResult.OK)
             {
                 folderTextBox.Text = folderBrowser.SelectedPath;
+                folderTextBox.Tag = true;
                 folderTextBox.Focus();
             }
         }

@@ -62,9 +62,12 @@ namespace FreeVideoToApp.Tests
                     Ui.Click(main, "IDB_OUTPUTPATH");
                     Assert.Equal(dir, Ui.Get<TextBox>(main, "folderTextBox").Text);
 
+                    Ui.Get<Button>(main, "openFolderButton").Focus();
+                    Ui.Settle();
+                    Assert.Equal(dir + "2030", Ui.Call(main, "GetOutputFolder"));
                     Ui.Click(main, "openFolderButton");
                     Ui.PumpUntil(() => File.Exists(opened) && File.ReadAllText(opened).Trim().Length > 0);
-                    Assert.Equal(Ui.Call(main, "GetOutputFolder"), File.ReadAllText(opened).Trim());
+                    Assert.Equal(dir + "2030", File.ReadAllText(opened).Trim());
                     main.Close();
                 });
             }
