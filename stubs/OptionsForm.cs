@@ -18,8 +18,8 @@ namespace DVDVideoSoft.AppFx
         readonly Form owner;
         readonly ComboBox languageBox = new ComboBox { DropDownStyle = ComboBoxStyle.DropDownList };
         readonly ComboBox themeBox = new ComboBox { DropDownStyle = ComboBoxStyle.DropDownList };
-        readonly CheckBox shutdownBox = new CheckBox { Text = "Shut down the computer when the conversion is done" };
-        readonly CheckBox playlistBox = new CheckBox { Text = "Add the converted files to an iTunes playlist" };
+        readonly CheckBox shutdownBox = new CheckBox { Text = "Shut down the computer when the conversion is done", AutoSize = true };
+        readonly CheckBox playlistBox = new CheckBox { Text = "Add the converted files to an iTunes playlist", AutoSize = true };
         readonly Label versionLabel = new Label { AutoSize = true };
         string[] cultures = new string[0];
 
