@@ -115,9 +115,9 @@ namespace FreeVideoToApp
 			if (configProps == null || string.IsNullOrEmpty(configProps.GetString(LastOutputFolder_PN))) {
 				return appPersonalProfileDir;
 			}
-			// The separator is added only when the folder text does not already end with one,
+			// The separator is added only when the saved folder does not already end with one,
 			// avoiding a doubled separator.
-			return string.Concat(configProps.GetString(LastOutputFolder_PN), folderTextBox.Text.EndsWith(Loader.GetString(2024)) ? "" : Loader.GetString(2030));
+			return string.Concat(configProps.GetString(LastOutputFolder_PN), configProps.GetString(LastOutputFolder_PN).EndsWith(Loader.GetString(2024)) ? "" : Loader.GetString(2030));
 		}
 
 		private void ApplyCulture(string culture)

@@ -100,6 +100,13 @@ namespace FreeVideoToApp
 
             ApplyOutputFileName(itm);
 
+            // The extension is forced to the preset's extension before any existence check, so a
+            // name template cannot change the output format and the check sees the real name.
+            if (Path.GetExtension(itm.OutFileName).ToLower() != Ext.ToLower())
+            {
+                itm.OutFileName = Path.ChangeExtension(itm.OutFileName, Ext);
+            }
+
             // An existing file on disk gets an index appended, so an earlier output is never
             // overwritten by name.
             if (File.Exists(itm.OutFileName))
@@ -115,12 +122,6 @@ namespace FreeVideoToApp
             {
                 itm.OutFileName = Path.GetDirectoryName(itm.OutFileName) + @"\"
                                   + FileUtils.AppendIndexToFileName(destName) + Path.GetExtension(itm.OutFileName);
-            }
-            // The extension is forced to the preset's extension, in any case, so a name template
-            // cannot change the output format.
-            if (Path.GetExtension(itm.OutFileName).ToLower() != Ext.ToLower())
-            {
-                itm.OutFileName = Path.ChangeExtension(itm.OutFileName, Ext);
             }
 
             return itm;

@@ -322,11 +322,11 @@ namespace FreeVideoToApp
 
             if (ci != null)
             {
-                int             iTrackId        = 0;
+                int             iTrackId        = (sender as ToolStripMenuItem).Owner.Items.IndexOf(sender as ToolStripMenuItem);
                 ConversionInfo  info            = (ConversionInfo) ci.Info;
 
-                // Only the first entry of the selected track list is written, and it is always set
-                // to id 0, whichever menu item was clicked.
+                // Only the first entry of the selected track list is written: the clicked item's
+                // place in its menu, the audio tracks being listed in order.
                 info.SelectedAudioTrackIds[0] = iTrackId;
                 (sender as ToolStripMenuItem).Checked = true;
             }

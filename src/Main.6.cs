@@ -120,10 +120,18 @@ namespace FreeVideoToApp
 			foreach (string fileName in fileList)
 			{
 				// This is a substring test against the dialog's filter string, so only extensions
-				// listed there are accepted from a drop.
-				if (this.addFileDialog.Filter.Contains (Path.GetExtension (fileName).ToLower ()))
+				// listed there are accepted from a drop; an empty extension (a folder, say) is not.
+				if (Path.GetExtension (fileName) != "" && this.addFileDialog.Filter.Contains (Path.GetExtension (fileName).ToLower ()))
 				{
-					AddFileToList (fileName);
+					// A file already in the list, or one that cannot be opened, is skipped and
+					// the rest of the drop goes on.
+					try
+					{
+						AddFileToList (fileName);
+					}
+					catch (FileAdditionException)
+					{
+					}
 				}
 			}
 			if (fileListView.Items.Count > 0)

@@ -55,7 +55,11 @@ namespace FreeVideoToApp.Tests
 
                 Ui.Get<ComboBox>(main, "categoryBox").SelectedIndex = 1;
                 Ui.Get<ComboBox>(main, "presetComboBox").SelectedIndex = 1;
+                string kept = Path.ChangeExtension(Output(main, 0), "avi");
+                File.Delete(Output(main, 0));
+                File.WriteAllText(kept, "kept");
                 Media.Convert(main);
+                Assert.Equal("kept", File.ReadAllText(kept));
                 Assert.Equal("320,240", Media.Probe(Output(main, 1), "-select_streams v -show_entries stream=width,height"));
                 Assert.Equal("avi", Media.Probe(Output(main, 0), "-show_entries format=format_name"));
                 main.Close();

@@ -55,15 +55,20 @@ namespace FreeVideoToApp.Tests
         }
 
         [Fact]
-        public void DroppedFilesAreAddedWhenTheFilterHoldsTheirExtension()
+        public void DroppedFilesAreAddedWhenTheFilterHoldsTheirExtensionAndDuplicatesAreSkipped()
         {
-            string a = Media.Audio(dir, "a.mp3"), other = Media.Audio(dir, "a.mka");
+            string a = Media.Audio(dir, "a.mp3"), other = Media.Audio(dir, "a.mka"), b = Media.Audio(dir, "b.mp3"), bare = Path.Combine(dir, "bare");
+            File.Copy(a, bare);
             Ui.Run(() =>
             {
                 Main main = Ui.ShowMain();
                 var data = new DataObject(DataFormats.FileDrop, new[] { a, other });
                 Ui.Call(main, "OnFilesDropped", main, new DragEventArgs(data, 0, 0, 0, DragDropEffects.Copy, DragDropEffects.Copy));
                 Assert.Equal(new[] { a }, Rows(main));
+
+                data = new DataObject(DataFormats.FileDrop, new[] { a, bare, dir, b });
+                Ui.Call(main, "OnFilesDropped", main, new DragEventArgs(data, 0, 0, 0, DragDropEffects.Copy, DragDropEffects.Copy));
+                Assert.Equal(new[] { a, b }, Rows(main));
                 main.Close();
             });
         }
