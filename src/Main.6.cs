@@ -121,7 +121,7 @@ namespace FreeVideoToApp
 			{
 				// This is a substring test against the dialog's filter string, so only extensions
 				// listed there are accepted from a drop; an empty extension (a folder, say) is not.
-				if (Path.GetExtension (fileName) != "" && this.addFileDialog.Filter.Contains (Path.GetExtension (fileName).ToLower ()))
+				if (Path.HasExtension (fileName) && this.addFileDialog.Filter.Contains (Path.GetExtension (fileName).ToLower ()))
 				{
 					// A file already in the list, or one that cannot be opened, is skipped and
 					// the rest of the drop goes on.
