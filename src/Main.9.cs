@@ -123,11 +123,8 @@ namespace FreeVideoToApp
 
       public override void Adjust(bool themeChanged, bool dpiChanged)
       {
-        if (dpiChanged)
-        {
-          mainForm.presetComboBox.OnSystemThemeChanged(mainForm.visualStylesEnabled);
-          AdjustOnThemeChange(themeChanged);
-        }
+        mainForm.presetComboBox.OnSystemThemeChanged(mainForm.visualStylesEnabled);
+        AdjustOnThemeChange(themeChanged);
         AdjustFolderTextBox(themeChanged);
       }
 
