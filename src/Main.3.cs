@@ -117,7 +117,8 @@ namespace FreeVideoToApp
 			}
 			// The separator is added only when the saved folder does not already end with one,
 			// avoiding a doubled separator.
-			return string.Concat(configProps.GetString(LastOutputFolder_PN), configProps.GetString(LastOutputFolder_PN).EndsWith(Loader.GetString(2024)) ? "" : Loader.GetString(2030));
+			string lastOutputFolder = configProps.GetString(LastOutputFolder_PN);
+			return string.Concat(lastOutputFolder, lastOutputFolder.EndsWith(Loader.GetString(2024)) ? "" : Loader.GetString(2030));
 		}
 
 		private void ApplyCulture(string culture)
