@@ -89,7 +89,7 @@ namespace FreeVideoToApp
             }
             CreateProgressForm().DisplayMode = ProgressDisplayMode.Completed;
 
-            if (AYpeJHdc92) {
+            if (closeOnComplete) {
                 CreateProgressForm().HideAndClear();
                 if (Log.IsTraceEnabled)
                     Log.Trace(Loader.GetString(1366));
@@ -121,7 +121,7 @@ namespace FreeVideoToApp
             int index = categoryBox.SelectedIndex;
             categoryBox.Items.Clear();
             foreach (string category in presets.Categories) {
-                string text = r.GetString(category);
+                string text = stringResources.GetString(category);
                 categoryBox.Items.Add(string.IsNullOrEmpty(text) ? category : text);
             }
             // The saved index is used only when nothing was selected; the fallback passed is the
@@ -174,7 +174,7 @@ namespace FreeVideoToApp
         private int IndexOfCategory(string category) {
             // Items hold localized names when a translation exists, so the lookup must translate
             // the same way the lists were filled.
-            string text = r.GetString(category);
+            string text = stringResources.GetString(category);
             if (!string.IsNullOrEmpty(text))
                 category = text;
             return categoryBox.Items.IndexOf(category);
@@ -208,7 +208,7 @@ namespace FreeVideoToApp
             visualStylesDisabled = NativeMethods.IsThemeActive() == 0;
             categoryBox.Items.Clear();
             foreach (string category in presets.Categories) {
-                string text = r.GetString(category);
+                string text = stringResources.GetString(category);
                 categoryBox.Items.Add(string.IsNullOrEmpty(text) ? category : text);
             }
             // The handler is attached before ReloadCategories so that its selection change fills

@@ -255,7 +255,7 @@ namespace FreeVideoToApp
             {
                 // When the row being removed is the file open in the player, the player-state
                 // handler runs before the row goes away.
-                if (string.Equals(lkbexDw7OG.FileName, fileListView.SelectedItems[0].Text))
+                if (string.Equals(player.FileName, fileListView.SelectedItems[0].Text))
                 {
                     OnPlayerStateChanged(contextMenuItem, new EventArgs());
                 }
@@ -308,9 +308,9 @@ namespace FreeVideoToApp
 
             fileListView.Refresh(false);
 
-            if (lkbexDw7OG.IsOpen)
+            if (player.IsOpen)
             {
-                lkbexDw7OG.Close();
+                player.Close();
                 contextMenuItem.Image = Properties.Resources.Play;
             }
         }

@@ -45,13 +45,13 @@ namespace FreeVideoToApp
         /// <summary>False lets the user type a name template of their own.</summary>
         private readonly bool fixNameTemplates = false;
         /// <summary>Plays the selected row's file (list menu).</summary>
-        private readonly AudioPlayer lkbexDw7OG = new AudioPlayer();
+        private readonly AudioPlayer player = new AudioPlayer();
         /// <summary>Milliseconds the worker waits at 100 percent before the UI update is queued.</summary>
-        private readonly int w50eM4Ibaw = 100;
+        private readonly int finalProgressDelay = 100;
         /// <summary>Set, the window closes once a conversion has completed.</summary>
-        private bool AYpeJHdc92;
+        private bool closeOnComplete;
         /// <summary>The program's own strings, such as the category names, in the UI culture.</summary>
-        private readonly ResourceManager r = new ResourceManager("FreeVideoToApp.Strings", typeof(Main).Assembly);
+        private readonly ResourceManager stringResources = new ResourceManager("FreeVideoToApp.Strings", typeof(Main).Assembly);
 
         #endregion
 

@@ -209,21 +209,21 @@ namespace FreeVideoToApp
                 // For audio files this handler acts as a toggle: if the file is already open, it
                 // is closed and the menu returns to "&Play". For video files, any open file is
                 // closed and the file is opened again.
-                if ((lkbexDw7OG.IsOpen))
+                if ((player.IsOpen))
                 {
-                    lkbexDw7OG.Close();
+                    player.Close();
                     contextMenuItem.Text = "&Play";
                     return;
                 }
             }
-            else if (lkbexDw7OG.IsOpen)
+            else if (player.IsOpen)
             {
-                lkbexDw7OG.Close();
+                player.Close();
             }
-            lkbexDw7OG.Open(infile);
-            if (lkbexDw7OG.IsOpen)
+            player.Open(infile);
+            if (player.IsOpen)
             {
-                lkbexDw7OG.Play(false);
+                player.Play(false);
                 if (isAudio)
                 {
                     contextMenuItem.Text = "&Pause";

@@ -206,10 +206,10 @@ namespace FreeVideoToApp
           progressDialog.SetTotalProgress((int)state.Value);
         else
           progressDialog.SetProgress((int)state.Value);
-        // At 100 percent the worker thread pauses for w50eM4Ibaw milliseconds before the UI update
-        // is queued, so the final value can be drawn before completion handling follows.
+        // At 100 percent the worker thread pauses for finalProgressDelay milliseconds before the UI
+        // update is queued, so the final value can be drawn before completion handling follows.
         if (e.ProgressPercentage == 100)
-          Thread.Sleep(w50eM4Ibaw);
+          Thread.Sleep(finalProgressDelay);
         // Requeues this same event onto the UI thread, where the second pass handles only the
         // total-progress caption; the progress bars were already updated on the worker thread
         // above.

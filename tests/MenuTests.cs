@@ -67,7 +67,7 @@ namespace FreeVideoToApp.Tests
             {
                 Main main = WithFiles(a, b);
                 ToolStripMenuItem play = Ui.Get<ToolStripMenuItem>(main, "contextMenuItem");
-                var player = Ui.Get<DVDVideoSoft.Utils.AudioPlayer>(main, "lkbexDw7OG");
+                var player = Ui.Get<DVDVideoSoft.Utils.AudioPlayer>(main, "player");
                 Ui.Click(main, "contextMenuItem");
                 Assert.Equal(b, player.FileName);
                 Assert.Equal("&Pause", play.Text);
