@@ -74,7 +74,7 @@ namespace FreeVideoToApp
                 if (Log.IsTraceEnabled)
                     Log.Trace(Loader.GetString(1308));
                 Functions.Shutdown(false, true);
-                StartTimer(50);
+                StartCloseTimer(50);
                 return;
             }
 
@@ -93,25 +93,25 @@ namespace FreeVideoToApp
                 CreateProgressForm().HideAndClear();
                 if (Log.IsTraceEnabled)
                     Log.Trace(Loader.GetString(1366));
-                StartTimer(0);
+                StartCloseTimer(0);
             }
             if (Log.IsTraceEnabled)
                 Log.Trace(Loader.GetString(1418));
         }
 
         [MethodImplAttribute(MethodImplOptions.NoInlining)]
-        private void StartTimer(int limit) {
+        private void StartCloseTimer(int limit) {
             // Timer components must be enabled on the UI thread, so calls from the conversion
             // worker are re-posted to the form thread and do nothing further here.
             if (InvokeRequired) {
-                Invoke(new VoidIntDelegate(StartTimer), new object[] { limit });
+                Invoke(new VoidIntDelegate(StartCloseTimer), new object[] { limit });
                 return;
             }
             // The counter restarts on each call, so a new limit always counts from zero rather
             // than from the previous run.
             elapsedTicks = 0;
             tickLimit = limit;
-            refreshTimer.Enabled = true;
+            closeTimer.Enabled = true;
         }
 
         [MethodImplAttribute(MethodImplOptions.NoInlining)]
@@ -185,7 +185,7 @@ namespace FreeVideoToApp
             // Missing or unreadable image resources leave the buttons without images instead of
             // stopping startup.
             try {
-                mergeButton.Image = new Bitmap(typeof(Main).Assembly.GetManifestResourceStream(Loader.GetString(1464)));
+                moveUpButton.Image = new Bitmap(typeof(Main).Assembly.GetManifestResourceStream(Loader.GetString(1464)));
                 moveDownButton.Image = new Bitmap(typeof(Main).Assembly.GetManifestResourceStream(Loader.GetString(1530)));
                 IDB_OUTPUTPATH.Image = new Bitmap(typeof(Main).Assembly.GetManifestResourceStream(Loader.GetString(1600)));
                 editPresetButton.Image = new Bitmap(typeof(Main).Assembly.GetManifestResourceStream(Loader.GetString(1698)));
@@ -193,7 +193,7 @@ namespace FreeVideoToApp
             }
 
             if (!FormattingFunctions.IsTrueValue(propman[App_TagsEditingEnabled_EN]))
-                moveUpButton.Visible = false;
+                editTagsButton.Visible = false;
 
             addFileDialog.Filter = GetInputFileFilter();
             // An empty filter from the input settings falls back to the filter for all video

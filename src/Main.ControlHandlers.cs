@@ -20,7 +20,7 @@ namespace FreeVideoToApp
 	public sealed partial class Main : DvsMain
 	{
 		[MethodImpl (MethodImplOptions.NoInlining)]
-		private void RestoreOutputFolder (object sender, EventArgs args)
+		private void OnOutputFolderLeave (object sender, EventArgs args)
 		{
 			string outputFolder = configProps.GetString (LastOutputFolder_PN);
 			try
@@ -155,7 +155,7 @@ namespace FreeVideoToApp
 			{
 				return;
 			}
-			OnListSelectionChanged (sender, args);
+			OnRefreshListClick (sender, args);
 
 			StringBuilder errors = new StringBuilder ();
 			System.IO.TextReader txtReader = new StreamReader (this.listFileDialog.FileName);
@@ -195,7 +195,7 @@ namespace FreeVideoToApp
 		}
 
 		[MethodImpl (MethodImplOptions.NoInlining)]
-		private void OnMoveSelectedItem (object sender, EventArgs args)
+		private void OnMoveDownClick (object sender, EventArgs args)
 		{
 			fileListView.BeginUpdate ();
 			int selectedCount = fileListView.SelectedIndices.Count;
@@ -226,7 +226,7 @@ namespace FreeVideoToApp
 		}
 
 		[MethodImpl (MethodImplOptions.NoInlining)]
-		private void OnRemoveSelected (object sender, EventArgs args)
+		private void OnMoveUpClick (object sender, EventArgs args)
 		{
 			fileListView.BeginUpdate ();
 			// Nothing moves when the topmost selected item is already at index 0. Otherwise each

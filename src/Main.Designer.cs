@@ -28,40 +28,40 @@ namespace FreeVideoToApp
 			this.addFilesMenuItem = new System.Windows.Forms.ToolStripMenuItem();
 			this.toolStripSeparator1 = new System.Windows.Forms.ToolStripSeparator();
 			this.selectAllMenuItem = new System.Windows.Forms.ToolStripMenuItem();
+			this.removeMenuItem = new System.Windows.Forms.ToolStripMenuItem();
 			this.refreshMenuItem = new System.Windows.Forms.ToolStripMenuItem();
-			this.selectionMenuItem = new System.Windows.Forms.ToolStripMenuItem();
 			this.toolStripSeparator2 = new System.Windows.Forms.ToolStripSeparator();
-			this.convertMenuItem = new System.Windows.Forms.ToolStripMenuItem();
+			this.editTagsMenuItem = new System.Windows.Forms.ToolStripMenuItem();
 			this.toolStripSeparator3 = new System.Windows.Forms.ToolStripSeparator();
-			this.saveReportMenuItem = new System.Windows.Forms.ToolStripMenuItem();
+			this.saveListMenuItem = new System.Windows.Forms.ToolStripMenuItem();
 			this.addFromListMenuItem = new System.Windows.Forms.ToolStripMenuItem();
 			this.toolStripSeparator4 = new System.Windows.Forms.ToolStripSeparator();
-			this.contextMenuItem = new System.Windows.Forms.ToolStripMenuItem();
+			this.playMenuItem = new System.Windows.Forms.ToolStripMenuItem();
 			this.toolStripSeparator5 = new System.Windows.Forms.ToolStripSeparator();
 			this.extraMenuItem = new System.Windows.Forms.ToolStripMenuItem();
 			this.restartMenuItem = new System.Windows.Forms.ToolStripMenuItem();
 			this.loadMenuItem = new System.Windows.Forms.ToolStripMenuItem();
 			this.saveFileDialog = new System.Windows.Forms.SaveFileDialog();
 			this.listFileDialog = new System.Windows.Forms.OpenFileDialog();
-			this.refreshTimer = new System.Windows.Forms.Timer(this.components);
+			this.closeTimer = new System.Windows.Forms.Timer(this.components);
 			this.toolTip = new System.Windows.Forms.ToolTip(this.components);
 			this.editPresetButton = new System.Windows.Forms.Button();
-			this.mergeButton = new System.Windows.Forms.Button();
+			this.moveUpButton = new System.Windows.Forms.Button();
 			this.moveDownButton = new System.Windows.Forms.Button();
 			this.IDB_OUTPUTPATH = new System.Windows.Forms.Button();
 			this.openFolderButton = new System.Windows.Forms.Button();
-			this.pollTimer = new System.Windows.Forms.Timer(this.components);
-			this.sizeLabel = new System.Windows.Forms.Label();
+			this.selectionTimer = new System.Windows.Forms.Timer(this.components);
+			this.filesLabel = new System.Windows.Forms.Label();
 			this.categoryBox = new System.Windows.Forms.ComboBox();
-			this.titleLabel = new System.Windows.Forms.Label();
-			this.pathLabel = new System.Windows.Forms.Label();
+			this.categoryLabel = new System.Windows.Forms.Label();
+			this.outputFolderLabel = new System.Windows.Forms.Label();
 			this.optionsButton = new System.Windows.Forms.Button();
 			this.removeButton = new System.Windows.Forms.Button();
 			this.IDB_ADDFILE = new System.Windows.Forms.Button();
-			this.browseButton = new System.Windows.Forms.Button();
+			this.convertButton = new System.Windows.Forms.Button();
 			this.folderTextBox = new System.Windows.Forms.TextBox();
-			this.moveUpButton = new System.Windows.Forms.Button();
-			this.extensionButton = new System.Windows.Forms.Button();
+			this.editTagsButton = new System.Windows.Forms.Button();
+			this.nameFormatButton = new System.Windows.Forms.Button();
 			this.lblOutputPreset = new System.Windows.Forms.Label();
 			this.presetComboBox = new DVDVideoSoft.Controls.DoubleCombo();
 			this.fileListView = new DVDVideoSoft.Controls.SkinListView();
@@ -80,22 +80,22 @@ namespace FreeVideoToApp
 				this.addFilesMenuItem,
 				this.toolStripSeparator1,
 				this.selectAllMenuItem,
+				this.removeMenuItem,
 				this.refreshMenuItem,
-				this.selectionMenuItem,
 				this.toolStripSeparator2,
-				this.convertMenuItem,
+				this.editTagsMenuItem,
 				this.toolStripSeparator3,
-				this.saveReportMenuItem,
+				this.saveListMenuItem,
 				this.addFromListMenuItem,
 				this.toolStripSeparator4,
-				this.contextMenuItem,
+				this.playMenuItem,
 				this.toolStripSeparator5,
 				this.extraMenuItem,
 				this.restartMenuItem,
 				this.loadMenuItem});
 			this.listContextMenu.Name = Loader.GetString(4478);
 			resources.ApplyResources(this.listContextMenu, Loader.GetString(4514));
-			this.listContextMenu.Opening += new System.ComponentModel.CancelEventHandler(this.OnFormClosing);
+			this.listContextMenu.Opening += new System.ComponentModel.CancelEventHandler(this.OnListMenuOpening);
 			// 
 			// addFilesMenuItem
 			// 
@@ -114,39 +114,39 @@ namespace FreeVideoToApp
 			resources.ApplyResources(this.selectAllMenuItem, Loader.GetString(4744));
 			this.selectAllMenuItem.Click += new System.EventHandler(this.OnSelectAllClick);
 			// 
+			// removeMenuItem
+			// 
+			this.removeMenuItem.Name = Loader.GetString(4782);
+			resources.ApplyResources(this.removeMenuItem, Loader.GetString(4814));
+			this.removeMenuItem.Click += new System.EventHandler(this.RemoveSelectedItems);
+			// 
 			// refreshMenuItem
 			// 
-			this.refreshMenuItem.Name = Loader.GetString(4782);
-			resources.ApplyResources(this.refreshMenuItem, Loader.GetString(4814));
-			this.refreshMenuItem.Click += new System.EventHandler(this.RefreshSelectedItem);
-			// 
-			// selectionMenuItem
-			// 
-			this.selectionMenuItem.Name = Loader.GetString(4846);
-			resources.ApplyResources(this.selectionMenuItem, Loader.GetString(4884));
-			this.selectionMenuItem.Click += new System.EventHandler(this.OnListSelectionChanged);
+			this.refreshMenuItem.Name = Loader.GetString(4846);
+			resources.ApplyResources(this.refreshMenuItem, Loader.GetString(4884));
+			this.refreshMenuItem.Click += new System.EventHandler(this.OnRefreshListClick);
 			// 
 			// toolStripSeparator2
 			// 
 			this.toolStripSeparator2.Name = Loader.GetString(4922);
 			resources.ApplyResources(this.toolStripSeparator2, Loader.GetString(4964));
 			// 
-			// convertMenuItem
+			// editTagsMenuItem
 			// 
-			this.convertMenuItem.Name = Loader.GetString(5006);
-			resources.ApplyResources(this.convertMenuItem, Loader.GetString(5034));
-			this.convertMenuItem.Click += new System.EventHandler(this.OnConvertItemsClick);
+			this.editTagsMenuItem.Name = Loader.GetString(5006);
+			resources.ApplyResources(this.editTagsMenuItem, Loader.GetString(5034));
+			this.editTagsMenuItem.Click += new System.EventHandler(this.OnEditTagsClick);
 			// 
 			// toolStripSeparator3
 			// 
 			this.toolStripSeparator3.Name = Loader.GetString(5062);
 			resources.ApplyResources(this.toolStripSeparator3, Loader.GetString(5104));
 			// 
-			// saveReportMenuItem
+			// saveListMenuItem
 			// 
-			this.saveReportMenuItem.Name = Loader.GetString(5146);
-			resources.ApplyResources(this.saveReportMenuItem, Loader.GetString(5182));
-			this.saveReportMenuItem.Click += new System.EventHandler(this.SaveReportToFile);
+			this.saveListMenuItem.Name = Loader.GetString(5146);
+			resources.ApplyResources(this.saveListMenuItem, Loader.GetString(5182));
+			this.saveListMenuItem.Click += new System.EventHandler(this.SaveListToFile);
 			// 
 			// addFromListMenuItem
 			// 
@@ -159,11 +159,11 @@ namespace FreeVideoToApp
 			this.toolStripSeparator4.Name = Loader.GetString(5326);
 			resources.ApplyResources(this.toolStripSeparator4, Loader.GetString(5368));
 			// 
-			// contextMenuItem
+			// playMenuItem
 			// 
-			this.contextMenuItem.Name = Loader.GetString(5410);
-			resources.ApplyResources(this.contextMenuItem, Loader.GetString(5456));
-			this.contextMenuItem.Click += new System.EventHandler(this.OnPlayerStateChanged);
+			this.playMenuItem.Name = Loader.GetString(5410);
+			resources.ApplyResources(this.playMenuItem, Loader.GetString(5456));
+			this.playMenuItem.Click += new System.EventHandler(this.OnPlayClick);
 			// 
 			// toolStripSeparator5
 			// 
@@ -185,7 +185,7 @@ namespace FreeVideoToApp
 			// 
 			this.loadMenuItem.Name = Loader.GetString(5870);
 			resources.ApplyResources(this.loadMenuItem, Loader.GetString(5934));
-			this.loadMenuItem.Click += new System.EventHandler(this.OnLoadComplete);
+			this.loadMenuItem.Click += new System.EventHandler(this.OnLoadClick);
 			// 
 			// saveFileDialog
 			// 
@@ -196,9 +196,9 @@ namespace FreeVideoToApp
 			// 
 			resources.ApplyResources(this.listFileDialog, Loader.GetString(6050));
 			// 
-			// refreshTimer
+			// closeTimer
 			// 
-			this.refreshTimer.Tick += new System.EventHandler(this.OnTimerTick);
+			this.closeTimer.Tick += new System.EventHandler(this.OnCloseTimerTick);
 			// 
 			// editPresetButton
 			// 
@@ -208,13 +208,13 @@ namespace FreeVideoToApp
 			this.editPresetButton.UseVisualStyleBackColor = true;
 			this.editPresetButton.Click += new System.EventHandler(this.OnEditPreset);
 			// 
-			// mergeButton
+			// moveUpButton
 			// 
-			resources.ApplyResources(this.mergeButton, Loader.GetString(6226));
-			this.mergeButton.Name = Loader.GetString(6254);
-			this.toolTip.SetToolTip(this.mergeButton, resources.GetString(Loader.GetString(6282)));
-			this.mergeButton.UseVisualStyleBackColor = true;
-			this.mergeButton.Click += new System.EventHandler(this.OnRemoveSelected);
+			resources.ApplyResources(this.moveUpButton, Loader.GetString(6226));
+			this.moveUpButton.Name = Loader.GetString(6254);
+			this.toolTip.SetToolTip(this.moveUpButton, resources.GetString(Loader.GetString(6282)));
+			this.moveUpButton.UseVisualStyleBackColor = true;
+			this.moveUpButton.Click += new System.EventHandler(this.OnMoveUpClick);
 			// 
 			// moveDownButton
 			// 
@@ -222,7 +222,7 @@ namespace FreeVideoToApp
 			this.moveDownButton.Name = Loader.GetString(6358);
 			this.toolTip.SetToolTip(this.moveDownButton, resources.GetString(Loader.GetString(6390)));
 			this.moveDownButton.UseVisualStyleBackColor = true;
-			this.moveDownButton.Click += new System.EventHandler(this.OnMoveSelectedItem);
+			this.moveDownButton.Click += new System.EventHandler(this.OnMoveDownClick);
 			// 
 			// IDB_OUTPUTPATH
 			// 
@@ -240,15 +240,15 @@ namespace FreeVideoToApp
 			this.openFolderButton.UseVisualStyleBackColor = true;
 			this.openFolderButton.Click += new System.EventHandler(this.OnOpenOutputFolderClick);
 			// 
-			// pollTimer
+			// selectionTimer
 			// 
-			this.pollTimer.Tick += new System.EventHandler(this.OnStopTimer);
+			this.selectionTimer.Tick += new System.EventHandler(this.OnSelectionTimerTick);
 			// 
-			// sizeLabel
+			// filesLabel
 			// 
-			this.sizeLabel.BackColor = System.Drawing.Color.Transparent;
-			resources.ApplyResources(this.sizeLabel, Loader.GetString(6638));
-			this.sizeLabel.Name = Loader.GetString(6668);
+			this.filesLabel.BackColor = System.Drawing.Color.Transparent;
+			resources.ApplyResources(this.filesLabel, Loader.GetString(6638));
+			this.filesLabel.Name = Loader.GetString(6668);
 			// 
 			// categoryBox
 			// 
@@ -259,17 +259,17 @@ namespace FreeVideoToApp
 			this.categoryBox.Text = "";
 			this.categoryBox.SelectedIndexChanged += new System.EventHandler(this.OnIdleCheckButtons);
 			// 
-			// titleLabel
+			// categoryLabel
 			// 
-			resources.ApplyResources(this.titleLabel, Loader.GetString(6758));
-			this.titleLabel.BackColor = System.Drawing.Color.Transparent;
-			this.titleLabel.Name = Loader.GetString(6788);
+			resources.ApplyResources(this.categoryLabel, Loader.GetString(6758));
+			this.categoryLabel.BackColor = System.Drawing.Color.Transparent;
+			this.categoryLabel.Name = Loader.GetString(6788);
 			// 
-			// pathLabel
+			// outputFolderLabel
 			// 
-			this.pathLabel.BackColor = System.Drawing.Color.Transparent;
-			resources.ApplyResources(this.pathLabel, Loader.GetString(6818));
-			this.pathLabel.Name = Loader.GetString(6848);
+			this.outputFolderLabel.BackColor = System.Drawing.Color.Transparent;
+			resources.ApplyResources(this.outputFolderLabel, Loader.GetString(6818));
+			this.outputFolderLabel.Name = Loader.GetString(6848);
 			// 
 			// optionsButton
 			// 
@@ -283,7 +283,7 @@ namespace FreeVideoToApp
 			resources.ApplyResources(this.removeButton, Loader.GetString(6938));
 			this.removeButton.Name = Loader.GetString(6966);
 			this.removeButton.UseVisualStyleBackColor = true;
-			this.removeButton.Click += new System.EventHandler(this.RefreshSelectedItem);
+			this.removeButton.Click += new System.EventHandler(this.RemoveSelectedItems);
 			// 
 			// IDB_ADDFILE
 			// 
@@ -293,12 +293,12 @@ namespace FreeVideoToApp
 			this.IDB_ADDFILE.UseVisualStyleBackColor = true;
 			this.IDB_ADDFILE.Click += new System.EventHandler(this.AddFilesFromDialog);
 			// 
-			// browseButton
+			// convertButton
 			// 
-			resources.ApplyResources(this.browseButton, Loader.GetString(7058));
-			this.browseButton.Name = Loader.GetString(7088);
-			this.browseButton.UseVisualStyleBackColor = true;
-			this.browseButton.Click += new System.EventHandler(this.BeginConversion);
+			resources.ApplyResources(this.convertButton, Loader.GetString(7058));
+			this.convertButton.Name = Loader.GetString(7088);
+			this.convertButton.UseVisualStyleBackColor = true;
+			this.convertButton.Click += new System.EventHandler(this.BeginConversion);
 			// 
 			// folderTextBox
 			// 
@@ -306,21 +306,21 @@ namespace FreeVideoToApp
 			resources.ApplyResources(this.folderTextBox, Loader.GetString(7118));
 			this.folderTextBox.Name = Loader.GetString(7154);
 			this.folderTextBox.KeyDown += new System.Windows.Forms.KeyEventHandler(this.OnOutputFolderKeyDown);
-			this.folderTextBox.Leave += new System.EventHandler(this.RestoreOutputFolder);
+			this.folderTextBox.Leave += new System.EventHandler(this.OnOutputFolderLeave);
 			// 
-			// moveUpButton
+			// editTagsButton
 			// 
-			resources.ApplyResources(this.moveUpButton, Loader.GetString(7190));
-			this.moveUpButton.Name = Loader.GetString(7214);
-			this.moveUpButton.UseVisualStyleBackColor = true;
-			this.moveUpButton.Click += new System.EventHandler(this.OnConvertItemsClick);
+			resources.ApplyResources(this.editTagsButton, Loader.GetString(7190));
+			this.editTagsButton.Name = Loader.GetString(7214);
+			this.editTagsButton.UseVisualStyleBackColor = true;
+			this.editTagsButton.Click += new System.EventHandler(this.OnEditTagsClick);
 			// 
-			// extensionButton
+			// nameFormatButton
 			// 
-			resources.ApplyResources(this.extensionButton, Loader.GetString(7238));
-			this.extensionButton.Name = Loader.GetString(7274);
-			this.extensionButton.UseVisualStyleBackColor = true;
-			this.extensionButton.Click += new System.EventHandler(this.OnExtensionChanged);
+			resources.ApplyResources(this.nameFormatButton, Loader.GetString(7238));
+			this.nameFormatButton.Name = Loader.GetString(7274);
+			this.nameFormatButton.UseVisualStyleBackColor = true;
+			this.nameFormatButton.Click += new System.EventHandler(this.OnNameFormatClick);
 			// 
 			// lblOutputPreset
 			// 
@@ -356,7 +356,7 @@ namespace FreeVideoToApp
 			this.fileListView.Name = Loader.GetString(7470);
 			this.fileListView.UseCompatibleStateImageBehavior = false;
 			this.fileListView.View = System.Windows.Forms.View.Details;
-			this.fileListView.SelectedIndexChanged += new System.EventHandler(this.OnRefreshTick);
+			this.fileListView.SelectedIndexChanged += new System.EventHandler(this.OnListSelectionChanged);
 			this.fileListView.DragDrop += new System.Windows.Forms.DragEventHandler(this.OnFilesDropped);
 			this.fileListView.DragEnter += new System.Windows.Forms.DragEventHandler(this.OnDragEnter);
 			this.fileListView.MouseDown += new System.Windows.Forms.MouseEventHandler(this.OnListMouseDown);
@@ -369,24 +369,24 @@ namespace FreeVideoToApp
 			// 
 			this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.None;
 			resources.ApplyResources(this, Loader.GetString(7524));
-			this.Controls.Add(this.sizeLabel);
+			this.Controls.Add(this.filesLabel);
 			this.Controls.Add(this.editPresetButton);
 			this.Controls.Add(this.presetComboBox);
-			this.Controls.Add(this.mergeButton);
+			this.Controls.Add(this.moveUpButton);
 			this.Controls.Add(this.moveDownButton);
 			this.Controls.Add(this.categoryBox);
-			this.Controls.Add(this.titleLabel);
-			this.Controls.Add(this.pathLabel);
+			this.Controls.Add(this.categoryLabel);
+			this.Controls.Add(this.outputFolderLabel);
 			this.Controls.Add(this.optionsButton);
 			this.Controls.Add(this.fileListView);
 			this.Controls.Add(this.removeButton);
 			this.Controls.Add(this.IDB_ADDFILE);
-			this.Controls.Add(this.browseButton);
+			this.Controls.Add(this.convertButton);
 			this.Controls.Add(this.folderTextBox);
-			this.Controls.Add(this.moveUpButton);
+			this.Controls.Add(this.editTagsButton);
 			this.Controls.Add(this.IDB_OUTPUTPATH);
 			this.Controls.Add(this.openFolderButton);
-			this.Controls.Add(this.extensionButton);
+			this.Controls.Add(this.nameFormatButton);
 			this.Controls.Add(this.lblOutputPreset);
 			this.FormBorderStyle = System.Windows.Forms.FormBorderStyle.FixedDialog;
 			this.MaximizeBox = false;
@@ -409,15 +409,15 @@ namespace FreeVideoToApp
 		private System.Windows.Forms.ToolStripMenuItem addFilesMenuItem;
 		private System.Windows.Forms.ToolStripSeparator toolStripSeparator1;
 		private System.Windows.Forms.ToolStripMenuItem selectAllMenuItem;
+		private System.Windows.Forms.ToolStripMenuItem removeMenuItem;
 		private System.Windows.Forms.ToolStripMenuItem refreshMenuItem;
-		private System.Windows.Forms.ToolStripMenuItem selectionMenuItem;
 		private System.Windows.Forms.ToolStripSeparator toolStripSeparator2;
-		private System.Windows.Forms.ToolStripMenuItem convertMenuItem;
+		private System.Windows.Forms.ToolStripMenuItem editTagsMenuItem;
 		private System.Windows.Forms.ToolStripSeparator toolStripSeparator3;
-		private System.Windows.Forms.ToolStripMenuItem saveReportMenuItem;
+		private System.Windows.Forms.ToolStripMenuItem saveListMenuItem;
 		private System.Windows.Forms.ToolStripMenuItem addFromListMenuItem;
 		private System.Windows.Forms.ToolStripSeparator toolStripSeparator4;
-		private System.Windows.Forms.ToolStripMenuItem contextMenuItem;
+		private System.Windows.Forms.ToolStripMenuItem playMenuItem;
 		private System.Windows.Forms.ToolStripSeparator toolStripSeparator5;
 		private System.Windows.Forms.ToolStripMenuItem extraMenuItem;
 		private System.Windows.Forms.ToolStripMenuItem restartMenuItem;
@@ -428,28 +428,28 @@ namespace FreeVideoToApp
 		/// No Interval or Enabled is set here, so this timer starts disabled with the 100 ms
 		/// default until code starts it.
 		/// </summary>
-		private System.Windows.Forms.Timer refreshTimer;
+		private System.Windows.Forms.Timer closeTimer;
 		private System.Windows.Forms.ToolTip toolTip;
 		private System.Windows.Forms.Button editPresetButton;
-		private System.Windows.Forms.Button mergeButton;
+		private System.Windows.Forms.Button moveUpButton;
 		private System.Windows.Forms.Button moveDownButton;
 		private System.Windows.Forms.Button IDB_OUTPUTPATH;
 		private System.Windows.Forms.Button openFolderButton;
 		/// <summary>
-		/// Same defaults as refreshTimer: disabled, 100 ms, until started.
+		/// Same defaults as closeTimer: disabled, 100 ms, until started.
 		/// </summary>
-		private System.Windows.Forms.Timer pollTimer;
-		private System.Windows.Forms.Label sizeLabel;
+		private System.Windows.Forms.Timer selectionTimer;
+		private System.Windows.Forms.Label filesLabel;
 		private System.Windows.Forms.ComboBox categoryBox;
-		private System.Windows.Forms.Label titleLabel;
-		private System.Windows.Forms.Label pathLabel;
+		private System.Windows.Forms.Label categoryLabel;
+		private System.Windows.Forms.Label outputFolderLabel;
 		private System.Windows.Forms.Button optionsButton;
 		private System.Windows.Forms.Button removeButton;
 		private System.Windows.Forms.Button IDB_ADDFILE;
-		private System.Windows.Forms.Button browseButton;
+		private System.Windows.Forms.Button convertButton;
 		private System.Windows.Forms.TextBox folderTextBox;
-		private System.Windows.Forms.Button moveUpButton;
-		private System.Windows.Forms.Button extensionButton;
+		private System.Windows.Forms.Button editTagsButton;
+		private System.Windows.Forms.Button nameFormatButton;
 		private System.Windows.Forms.Label lblOutputPreset;
 		/// <summary>
 		/// Owner-drawn with variable height and two line fonts. A MaximumSize height of 0 leaves

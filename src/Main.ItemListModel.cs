@@ -195,7 +195,7 @@ namespace FreeVideoToApp
         if (!hideCategory)
           return;
 
-        mainForm.titleLabel.Visible = false;
+        mainForm.categoryLabel.Visible = false;
         mainForm.categoryBox.Visible = false;
         // Widens the combo by the gap between its left edge and the hidden category box, then
         // moves it onto that box's left edge. Example: combo at 300, box at 200, stored width 150

@@ -17,7 +17,7 @@ namespace FreeVideoToApp
         //  Event handlers
         //
 
-        //     Start conversion of the selected items.
+        //     Start conversion of the listed items.
         private void BeginConversion(object sender, EventArgs e)
         {
             if (Log.IsTraceEnabled)
@@ -234,7 +234,7 @@ namespace FreeVideoToApp
         }
 
         //     Remove selected items from listview.
-        private void RefreshSelectedItem(object sender, EventArgs e)
+        private void RemoveSelectedItems(object sender, EventArgs e)
         {
             // The count is read before the loop, because each Remove shrinks SelectedItems. Every
             // pass therefore takes entry 0 until the captured count is used up.
@@ -253,11 +253,11 @@ namespace FreeVideoToApp
 
             for (int i = 0; i < iSelected; i++)
             {
-                // When the row being removed is the file open in the player, the player-state
+                // When the row being removed is the file open in the player, the Play
                 // handler runs before the row goes away.
                 if (string.Equals(player.FileName, fileListView.SelectedItems[0].Text))
                 {
-                    OnPlayerStateChanged(contextMenuItem, new EventArgs());
+                    OnPlayClick(playMenuItem, new EventArgs());
                 }
 
                 fileListView.SelectedItems[0].Remove();
@@ -299,24 +299,24 @@ namespace FreeVideoToApp
                 null);
         }
 
-        //     Tmr - refresh list and stop playback.
-        private void OnRefreshTick(object sender, EventArgs e)
+        //     List selection changed - refresh list and stop playback.
+        private void OnListSelectionChanged(object sender, EventArgs e)
         {
             // Stopping and starting again resets the timer's interval from this tick.
-            pollTimer.Stop();
-            pollTimer.Start();
+            selectionTimer.Stop();
+            selectionTimer.Start();
 
             fileListView.Refresh(false);
 
             if (player.IsOpen)
             {
                 player.Close();
-                contextMenuItem.Image = Properties.Resources.Play;
+                playMenuItem.Image = Properties.Resources.Play;
             }
         }
 
         //     Menu audio track -> select.
-        private void UpdateAudioTrackMenu(object sender, EventArgs e)
+        private void OnAudioTrackSelected(object sender, EventArgs e)
         {
             ConversionItem    ci      = GetSingleSelectedItem();
 
@@ -332,8 +332,8 @@ namespace FreeVideoToApp
             }
         }
 
-        //     On items selection changed.
-        private void OnListSelectionChanged(object sender, EventArgs e)
+        //     Menu Refresh - grey the rows whose file is gone.
+        private void OnRefreshListClick(object sender, EventArgs e)
         {
             UpdateItemColors(fileListView.Items);
             fileListHelper.Refresh();
@@ -341,7 +341,7 @@ namespace FreeVideoToApp
         }
 
         //     Save file list to a text file.
-        private void SaveReportToFile(object sender, EventArgs e)
+        private void SaveListToFile(object sender, EventArgs e)
         {
             if (saveFileDialog.ShowDialog(this) != DialogResult.OK)
             {

@@ -21,7 +21,7 @@ namespace FreeVideoToApp
         /// <summary>
         /// Adds the elapsed timer interval and closes the form once the limit is exceeded.
         /// </summary>
-        private void OnTimerTick(object e, EventArgs o)
+        private void OnCloseTimerTick(object e, EventArgs o)
         {
             // The sender is assumed to be a Windows Forms Timer; the interval in milliseconds is
             // added on each tick, so elapsedTicks holds the approximate total time since counting
@@ -97,16 +97,16 @@ namespace FreeVideoToApp
         /// <summary>
         /// Passes the current preset extension to the name format form.
         /// </summary>
-        private void OnExtensionChanged(object e, System.EventArgs o)
+        private void OnNameFormatClick(object e, System.EventArgs o)
         {
             CreateNameFormatForm().Extension = GetPresetExtension();
             CreateNameFormatForm().Show(this);
         }
 
         /// <summary>
-        /// Shows the dialog for the conversion items and updates them when it is accepted.
+        /// Shows the tags dialog for the selected items and updates them when it is accepted.
         /// </summary>
-        private void OnConvertItemsClick(object e, EventArgs o)
+        private void OnEditTagsClick(object e, EventArgs o)
         {
             IList<ConversionItem> items = null;
 
@@ -122,9 +122,9 @@ namespace FreeVideoToApp
         }
 
         /// <summary>
-        /// Handles the closing of the main form.
+        /// Handles the opening of the list menu.
         /// </summary>
-        private void OnFormClosing(object e, CancelEventArgs o)
+        private void OnListMenuOpening(object e, CancelEventArgs o)
         {
         }
 
@@ -156,9 +156,9 @@ namespace FreeVideoToApp
         }
 
         /// <summary>
-        /// Handles the completion of loading.
+        /// Handles the Load menu item.
         /// </summary>
-        private void OnLoadComplete(object e, EventArgs o)
+        private void OnLoadClick(object e, EventArgs o)
         {
         }
 
@@ -189,16 +189,16 @@ namespace FreeVideoToApp
         /// <summary>
         /// Stops the timer and updates the selection.
         /// </summary>
-        private void OnStopTimer(object sender, EventArgs e)
+        private void OnSelectionTimerTick(object sender, EventArgs e)
         {
-            pollTimer.Stop();
+            selectionTimer.Stop();
             UpdateSelectionIndex();
         }
 
         /// <summary>
         /// Starts playing the selected file or stops playing.
         /// </summary>
-        private void OnPlayerStateChanged(object e, EventArgs arg)
+        private void OnPlayClick(object e, EventArgs arg)
         {
             // This reads SelectedIndices[0] and expects at least one item to be selected. The
             // item's Text holds the input file path.
@@ -212,7 +212,7 @@ namespace FreeVideoToApp
                 if ((player.IsOpen))
                 {
                     player.Close();
-                    contextMenuItem.Text = "&Play";
+                    playMenuItem.Text = "&Play";
                     return;
                 }
             }
@@ -226,14 +226,14 @@ namespace FreeVideoToApp
                 player.Play(false);
                 if (isAudio)
                 {
-                    contextMenuItem.Text = "&Pause";
+                    playMenuItem.Text = "&Pause";
                 }
             }
             else
             {
                 // If opening the file fails, the menu is reset to "&Play" for both audio and
                 // video.
-                contextMenuItem.Text = "&Play";
+                playMenuItem.Text = "&Play";
             }
         }
 

@@ -24,8 +24,8 @@ namespace FreeVideoToApp
 			}
 			// Labels stay visible unless the theme explicitly sets a false value; a missing or
 			// empty property counts as shown.
-			pathLabel.Visible = string.IsNullOrEmpty(showLabels) || !FormattingFunctions.IsFalseValue(showLabels);
-			sizeLabel.Visible = pathLabel.Visible;
+			outputFolderLabel.Visible = string.IsNullOrEmpty(showLabels) || !FormattingFunctions.IsFalseValue(showLabels);
+			filesLabel.Visible = outputFolderLabel.Visible;
 			if (adjustLayout) {
 				fileListHelper.Refresh();
 			}
@@ -85,11 +85,11 @@ namespace FreeVideoToApp
 			} else {
 				// Without a real extender, move up simply follows the remove button; otherwise the
 				// extender decides button states.
-				moveUpButton.Enabled = removeButton.Enabled;
+				editTagsButton.Enabled = removeButton.Enabled;
 			}
-			browseButton.Enabled = fileListView.Items.Count > 0;
+			convertButton.Enabled = fileListView.Items.Count > 0;
 			moveDownButton.Enabled = fileListView.Items.Count > 1 && fileListView.SelectedItems.Count == 1;
-			mergeButton.Enabled = moveDownButton.Enabled;
+			moveUpButton.Enabled = moveDownButton.Enabled;
 			// Move down needs a selection in a list of at least two, and is turned off if any
 			// selected row is already last.
 			moveDownButton.Enabled = fileListView.SelectedIndices.Count != 0 && fileListView.Items.Count > 1;
@@ -101,12 +101,12 @@ namespace FreeVideoToApp
 			}
 			// Merge follows the same rule against the first row, overriding the single-selection
 			// value assigned above.
-			mergeButton.Enabled = fileListView.SelectedIndices.Count != 0 && fileListView.Items.Count > 1;
+			moveUpButton.Enabled = fileListView.SelectedIndices.Count != 0 && fileListView.Items.Count > 1;
 			foreach (int index in fileListView.SelectedIndices) {
 				if (index != 0) {
 					continue;
 				}
-				mergeButton.Enabled = false;
+				moveUpButton.Enabled = false;
 			}
 		}
 
@@ -211,7 +211,7 @@ namespace FreeVideoToApp
 			}
 			appExtender.DoAction(Defs.ACT.OnCultureChanged.ToString(), this, null, null);
 			if (fileListView.Items.Count > 0) {
-				OnRefreshTick(fileListView, new System.EventArgs());
+				OnListSelectionChanged(fileListView, new System.EventArgs());
 			}
 		}
 

@@ -24,7 +24,7 @@ namespace FreeVideoToApp.Tests
             Main main = Ui.ShowMain();
             Ui.Get<TextBox>(main, "folderTextBox").Text = Path.Combine(dir, "out");
             Ui.Call(main, "OnOutputFolderKeyDown", main, new KeyEventArgs(Keys.A));
-            Ui.Call(main, "RestoreOutputFolder", main, EventArgs.Empty);
+            Ui.Call(main, "OnOutputFolderLeave", main, EventArgs.Empty);
             Ui.Get<ComboBox>(main, "categoryBox").SelectedIndex = category;
             Media.AnswerFileDialog(files);
             Ui.Click(main, "IDB_ADDFILE");
@@ -101,7 +101,7 @@ namespace FreeVideoToApp.Tests
                     progress = f;
                     f.Controls.OfType<FlowLayoutPanel>().Single().Controls.OfType<Button>().First().PerformClick();
                 });
-                Ui.Click(main, "browseButton");
+                Ui.Click(main, "convertButton");
                 Assert.NotNull(progress);
                 Assert.False(progress.Visible);
                 Assert.Empty(Process.GetProcessesByName("ffmpeg"));
@@ -126,7 +126,7 @@ namespace FreeVideoToApp.Tests
                     Media.AnswerFileDialog(a);
                     Ui.Click(main, "IDB_ADDFILE");
                     int requests = Functions.ShutdownRequests;
-                    Ui.Click(main, "browseButton");
+                    Ui.Click(main, "convertButton");
                     Ui.PumpUntil(() => main.IsDisposed);
                     Assert.Equal(requests + 1, Functions.ShutdownRequests);
                     Assert.True(File.Exists(Path.Combine(dir, "out2030", "a.mp3")));

@@ -17,7 +17,7 @@ namespace FreeVideoToApp.Tests
         {
             Ui.Get<TextBox>(main, "folderTextBox").Text = text;
             Ui.Call(main, "OnOutputFolderKeyDown", main, new KeyEventArgs(Keys.A));
-            Ui.Call(main, "RestoreOutputFolder", main, EventArgs.Empty);
+            Ui.Call(main, "OnOutputFolderLeave", main, EventArgs.Empty);
         }
 
         [Fact]
@@ -88,7 +88,7 @@ namespace FreeVideoToApp.Tests
                 TypeFolder(main, Path.Combine(dir, "out"));
                 Media.AnswerFileDialog(a, b);
                 Ui.Click(main, "IDB_ADDFILE");
-                Ui.Click(main, "extensionButton");
+                Ui.Click(main, "nameFormatButton");
                 Form format = Application.OpenForms.OfType<DVDVideoSoft.DialogForms.NameFormatForm>().Single(f => f.Visible);
                 format.Controls[0].Controls.OfType<ComboBox>().Single().Text = "<name>-out";
                 format.Controls[0].Controls.OfType<FlowLayoutPanel>().Single().Controls.OfType<Button>().First(x => x.Text == "OK").PerformClick();

@@ -109,7 +109,7 @@ namespace FreeVideoToApp.Tests
                 Assert.Equal(new[] { 1 }, Selected(main));
 
                 list.SelectedIndices.Clear();
-                Ui.Click(main, "refreshMenuItem");
+                Ui.Click(main, "removeMenuItem");
                 Assert.False(Ui.Get<bool>(list, "updating"));
                 Media.AnswerFileDialog(files[1]);
                 Ui.Click(main, "IDB_ADDFILE");
@@ -126,10 +126,10 @@ namespace FreeVideoToApp.Tests
             {
                 Main main = WithFiles(files);
                 ListView list = Ui.Get<ListView>(main, "fileListView");
-                Button up = Ui.Get<Button>(main, "mergeButton"), down = Ui.Get<Button>(main, "moveDownButton");
+                Button up = Ui.Get<Button>(main, "moveUpButton"), down = Ui.Get<Button>(main, "moveDownButton");
                 Assert.True(up.Enabled);
                 Assert.False(down.Enabled);
-                Ui.Click(main, "mergeButton");
+                Ui.Click(main, "moveUpButton");
                 Assert.Equal(new[] { files[0], files[2], files[1] }, Rows(main));
                 Assert.Equal(files[2], ((ConversionItem)list.Items[1].Tag).FileName);
                 Assert.Equal(new[] { 1 }, Selected(main));

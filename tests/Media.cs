@@ -85,7 +85,7 @@ namespace FreeVideoToApp.Tests
                 lines = Lines(f);
                 f.Controls.OfType<FlowLayoutPanel>().Single().Controls.OfType<Button>().First().PerformClick();
             });
-            Ui.Click(main, "browseButton");
+            Ui.Click(main, "convertButton");
             Ui.PumpUntil(() => lines != null);
             return lines;
         }

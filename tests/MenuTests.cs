@@ -32,7 +32,7 @@ namespace FreeVideoToApp.Tests
                 f.Controls[0].Controls["Title"].Text = title;
                 f.Controls[0].Controls.OfType<FlowLayoutPanel>().Single().Controls.OfType<Button>().First(b => b.Text == button).PerformClick();
             });
-            Ui.Click(main, "moveUpButton");
+            Ui.Click(main, "editTagsButton");
         }
 
         [Fact]
@@ -66,16 +66,16 @@ namespace FreeVideoToApp.Tests
             Ui.Run(() =>
             {
                 Main main = WithFiles(a, b);
-                ToolStripMenuItem play = Ui.Get<ToolStripMenuItem>(main, "contextMenuItem");
+                ToolStripMenuItem play = Ui.Get<ToolStripMenuItem>(main, "playMenuItem");
                 var player = Ui.Get<DVDVideoSoft.Utils.AudioPlayer>(main, "player");
-                Ui.Click(main, "contextMenuItem");
+                Ui.Click(main, "playMenuItem");
                 Assert.Equal(b, player.FileName);
                 Assert.Equal("&Pause", play.Text);
-                Ui.Click(main, "contextMenuItem");
+                Ui.Click(main, "playMenuItem");
                 Assert.False(player.IsOpen);
                 Assert.Equal("&Play", play.Text);
 
-                Ui.Click(main, "contextMenuItem");
+                Ui.Click(main, "playMenuItem");
                 Ui.Get<ListView>(main, "fileListView").Items[0].Selected = true;
                 Ui.Settle();
                 Assert.False(player.IsOpen);
@@ -84,7 +84,7 @@ namespace FreeVideoToApp.Tests
                 list.SelectedIndices.Clear();
                 list.Items[1].Selected = true;
                 Ui.Settle();
-                Ui.Click(main, "contextMenuItem");
+                Ui.Click(main, "playMenuItem");
                 Assert.True(player.IsOpen);
                 Ui.Click(main, "removeButton");
                 Assert.False(player.IsOpen);
@@ -100,7 +100,7 @@ namespace FreeVideoToApp.Tests
             {
                 Main main = WithFiles(a, b);
                 Media.AnswerFileDialog(list);
-                Ui.Click(main, "saveReportMenuItem");
+                Ui.Click(main, "saveListMenuItem");
                 Assert.Equal("3814" + "3814", File.ReadAllText(list));
                 main.Close();
             });

@@ -32,13 +32,13 @@ namespace FreeVideoToApp.Tests
             });
             Main main = shown;
             Assert.NotNull(main);
-            Assert.Equal("Convert", Ui.Get<Button>(main, "browseButton").Text);
+            Assert.Equal("Convert", Ui.Get<Button>(main, "convertButton").Text);
             Assert.Equal(new Point(12, 68), Ui.Get<Control>(main, "fileListView").Location);
             Assert.Equal(new[] { "Audio", "Video" }, Ui.Get<ComboBox>(main, "categoryBox").Items.Cast<string>());
             Assert.Equal("Audio", Ui.Get<ComboBox>(main, "categoryBox").SelectedItem);
             Assert.Equal(new[] { "MP3|MP3 audio", "M4A|AAC audio in an MPEG-4 file", "WAV|Uncompressed audio" }, PresetNames(main));
             Assert.Equal(Ui.Get<string>(main, "appPersonalProfileDir"), Ui.Get<TextBox>(main, "folderTextBox").Text);
-            foreach (string button in new[] { "removeButton", "browseButton", "mergeButton", "moveDownButton", "moveUpButton" })
+            foreach (string button in new[] { "removeButton", "convertButton", "moveUpButton", "moveDownButton", "editTagsButton" })
                 Assert.False(Ui.Get<Button>(main, button).Enabled, button);
             Assert.True(File.Exists(Ui.RoamingDir + "1834Presets.xml"));
         }
