@@ -160,7 +160,7 @@ namespace FreeVideoToApp
 			((ListViewItem)item).Selected = selected;
 		}
 
-		internal static void RunWorkerStep(object model)
+		internal static void UpdateListBackground(object model)
 		{
 			((ItemListModel)model).UpdateBackgroundImage();
 		}
@@ -259,10 +259,10 @@ namespace FreeVideoToApp
 		}
 
 		/// <summary>
-		/// Despite the name, the format gets only {0} and {1}. A {2} placeholder throws a
-		/// FormatException. Returns the same builder, so calls can be chained.
+		/// The format gets only {0} and {1}. A {2} placeholder throws a FormatException. Returns
+		/// the same builder, so calls can be chained.
 		/// </summary>
-		internal static object AppendFormatWithThreeArgs(object builder, object format, object arg0, object arg1)
+		internal static object AppendFormatWithTwoArgs(object builder, object format, object arg0, object arg1)
 		{
 			return ((StringBuilder)builder).AppendFormat((string)format, arg0, arg1);
 		}
@@ -383,7 +383,7 @@ namespace FreeVideoToApp
 			return ((ComboBox.ObjectCollection)items).IndexOf(item);
 		}
 
-		internal static object GetManifestResourceStream2(object assembly, object name)
+		internal static object GetManifestResourceStream(object assembly, object name)
 		{
 			return ((Assembly)assembly).GetManifestResourceStream((string)name);
 		}
@@ -506,7 +506,7 @@ namespace FreeVideoToApp
 		/// <summary>
 		/// Pair this with ResumeControlLayout. Layout is deferred until the resume call.
 		/// </summary>
-		internal static void SuspendControlLayout2(object control)
+		internal static void SuspendControlLayout(object control)
 		{
 			((Control)control).SuspendLayout();
 		}
@@ -516,7 +516,7 @@ namespace FreeVideoToApp
 			((Control)control).ResumeLayout();
 		}
 
-		internal static void SetWorkerFlag(object model, bool value)
+		internal static void SetCategoriesHidden(object model, bool value)
 		{
 			((ItemListModel)model).ArrangeControls(value);
 		}
@@ -531,7 +531,7 @@ namespace FreeVideoToApp
 			((ComboBox)comboBox).SelectedIndexChanged -= (EventHandler)handler;
 		}
 
-		internal static void SetWorkerBusy(object model, bool busy)
+		internal static void SetListBusy(object model, bool busy)
 		{
 			((ItemListModel)model).SetBusy(busy);
 		}
