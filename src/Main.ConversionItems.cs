@@ -216,7 +216,7 @@ namespace FreeVideoToApp
             // 10,000,000 ticks make a second. Example: 3725.4 s gives "01:02:05.4000000", cut to
             // "01:02:05". Substring(0, 8) assumes the text has at least eight characters, which
             // holds below one day; a day or more adds a "d." prefix and the cut drops the tail.
-            string s1 = dur == -1 ? Resources.NestedIds.Str_UnknownDuration : new TimeSpan((long)(dur * 10000000)).ToString().Substring(0, 8);
+            string s1 = dur == -1 ? Resources.NestedIds.Str_UnknownDuration : new TimeSpan((long)(dur * TimeSpan.TicksPerSecond)).ToString().Substring(0, 8);
 
             // Create converted file item
             ListViewItem item1 = fileListView.Items.Add(fileName);

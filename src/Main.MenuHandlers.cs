@@ -21,13 +21,13 @@ namespace FreeVideoToApp
         /// <summary>
         /// Adds the elapsed timer interval and closes the form once the limit is exceeded.
         /// </summary>
-        private void OnCloseTimerTick(object e, EventArgs o)
+        private void OnCloseTimerTick(object sender, EventArgs e)
         {
             // The sender is assumed to be a Windows Forms Timer; the interval in milliseconds is
             // added on each tick, so elapsedTicks holds the approximate total time since counting
             // began. With an interval of 500 and a limit of 3000, the form closes on the seventh
             // tick.
-            elapsedTicks += (e as System.Windows.Forms.Timer).Interval;
+            elapsedTicks += (sender as System.Windows.Forms.Timer).Interval;
             if (elapsedTicks > tickLimit)
             {
                 Close();
@@ -37,7 +37,7 @@ namespace FreeVideoToApp
         /// <summary>
         /// Displays the Options dialog and applies the changed configuration.
         /// </summary>
-        private void OnOptionsClick(object e, EventArgs o)
+        private void OnOptionsClick(object sender, EventArgs e)
         {
             if (Log.IsDebugEnabled)
             {
@@ -97,7 +97,7 @@ namespace FreeVideoToApp
         /// <summary>
         /// Passes the current preset extension to the name format form.
         /// </summary>
-        private void OnNameFormatClick(object e, System.EventArgs o)
+        private void OnNameFormatClick(object sender, System.EventArgs e)
         {
             CreateNameFormatForm().Extension = GetPresetExtension();
             CreateNameFormatForm().Show(this);
@@ -106,16 +106,14 @@ namespace FreeVideoToApp
         /// <summary>
         /// Shows the tags dialog for the selected items and updates them when it is accepted.
         /// </summary>
-        private void OnEditTagsClick(object e, EventArgs o)
+        private void OnEditTagsClick(object sender, EventArgs e)
         {
-            IList<ConversionItem> items = null;
-
             // The true argument is passed on to BuildConversionItems; the same list is handed to
             // the dialog and then used to update the tags, so any edits the dialog makes to it are
             // what get applied.
-            items = BuildConversionItems(true);
+            IList<ConversionItem> items = BuildConversionItems(true);
 
-            if ((CreateTagsForm().ShowModal(this, items)))
+            if (CreateTagsForm().ShowModal(this, items))
             {
                 UpdateSelectedTags(items);
             }
@@ -124,14 +122,14 @@ namespace FreeVideoToApp
         /// <summary>
         /// Handles the opening of the list menu.
         /// </summary>
-        private void OnListMenuOpening(object e, CancelEventArgs o)
+        private void OnListMenuOpening(object sender, CancelEventArgs e)
         {
         }
 
         /// <summary>
         /// Opens the program page in the default browser.
         /// </summary>
-        private void OnHelpClick(object e, EventArgs o)
+        private void OnHelpClick(object sender, EventArgs e)
         {
             Process process = new Process();
 
@@ -158,7 +156,7 @@ namespace FreeVideoToApp
         /// <summary>
         /// Handles the Load menu item.
         /// </summary>
-        private void OnLoadClick(object e, EventArgs o)
+        private void OnLoadClick(object sender, EventArgs e)
         {
         }
 
@@ -198,7 +196,7 @@ namespace FreeVideoToApp
         /// <summary>
         /// Starts playing the selected file or stops playing.
         /// </summary>
-        private void OnPlayClick(object e, EventArgs arg)
+        private void OnPlayClick(object sender, EventArgs e)
         {
             // This reads SelectedIndices[0] and expects at least one item to be selected. The
             // item's Text holds the input file path.
@@ -209,7 +207,7 @@ namespace FreeVideoToApp
                 // For audio files this handler acts as a toggle: if the file is already open, it
                 // is closed and the menu returns to "&Play". For video files, any open file is
                 // closed and the file is opened again.
-                if ((player.IsOpen))
+                if (player.IsOpen)
                 {
                     player.Close();
                     playMenuItem.Text = "&Play";

@@ -44,9 +44,7 @@ namespace FreeVideoToApp
 					File.Copy(defaultPath, profilePath);
 				} catch {
 					if (Log.IsErrorEnabled) {
-						ILogWriter log = Log;
-						string[] parts = new string[]{Loader.GetString(1840), defaultPath, Loader.GetString(1884), profilePath, Loader.GetString(1892)};
-						log.Error(string.Concat(parts));
+						Log.Error(string.Concat(Loader.GetString(1840), defaultPath, Loader.GetString(1884), profilePath, Loader.GetString(1892)));
 					}
 					// Without a user copy there is nothing to load, so the method reports failure
 					// instead of reading the default file in place.
@@ -61,8 +59,7 @@ namespace FreeVideoToApp
 				// stops endless recursion if the fresh copy also fails to load.
 				if (!presetLoadRetried) {
 					presetLoadRetried = true;
-					string[] parts = new string[]{Path.GetDirectoryName(profilePath), Loader.GetString(1898), Path.GetFileNameWithoutExtension(profilePath), Loader.GetString(1904), Path.GetExtension(profilePath)};
-					string backupPath = string.Concat(parts);
+					string backupPath = string.Concat(Path.GetDirectoryName(profilePath), Loader.GetString(1898), Path.GetFileNameWithoutExtension(profilePath), Loader.GetString(1904), Path.GetExtension(profilePath));
 					// Appending an index keeps an earlier set-aside file from being overwritten,
 					// since File.Move throws when the target exists.
 					backupPath = FileUtils.AppendIndexToFileName(backupPath);

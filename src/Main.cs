@@ -111,8 +111,7 @@ namespace FreeVideoToApp
         optionsForm.CultureChanged += ApplyCulture;
         optionsForm.AppThemeChanged += LoadTheme;
 
-        EventHandler<EventArgs> ehCheckUpdateClick = new EventHandler<EventArgs>(OnCheckUpdatesClick);    
-        optionsForm.CheckUpdatesClicked += ehCheckUpdateClick;
+        optionsForm.CheckUpdatesClicked += OnCheckUpdatesClick;
 
         Log.Trace("Options form created");
         // Extensions get the options form after its handlers are wired and before it is added for

@@ -15,8 +15,8 @@ namespace Launcher
       Application.SetCompatibleTextRenderingDefault(false);
       a.ZNA92hmoxNre8vigoc.XD1ynrXzOmQX2();
       string name = Assembly.GetExecutingAssembly().GetName().Name;
-      FreeVideoToApp.Main main = (FreeVideoToApp.Main) null;
-      DVDVideoSoft.Utils.Splash splash = (DVDVideoSoft.Utils.Splash) null;
+      FreeVideoToApp.Main main = null;
+      DVDVideoSoft.Utils.Splash splash = null;
       // A missing or unreadable splash image is ignored, leaving splash null, and startup
       // continues without it.
       try
@@ -35,7 +35,7 @@ namespace Launcher
       {
         if (splash != null)
           splash.Close();
-        main = (FreeVideoToApp.Main) null;
+        main = null;
       }
       catch (Exception ex)
       {
@@ -44,12 +44,12 @@ namespace Launcher
         DVDVideoSoft.DialogForms.ErrorReportForm errorReportForm = new DVDVideoSoft.DialogForms.ErrorReportForm(DVDVideoSoft.Utils.Programs.GetHumanName(name), ex.Message);
         errorReportForm.ProgramPageUrlSubstring = DVDVideoSoft.Utils.Programs.GetProgramPageUrlSubstring(name);
         errorReportForm.Icon = FreeVideoToApp.Properties.Resources.FormIcon;
-        int num = (int) errorReportForm.ShowModal((IWin32Window) null);
+        errorReportForm.ShowModal(null);
       }
       // A null main means startup failed, so no message loop runs; any splash still open is closed
       // here instead.
       if (main != null)
-        Application.Run((Form) main);
+        Application.Run(main);
       else if (splash == null)
         return;
       else
