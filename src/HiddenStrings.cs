@@ -16,19 +16,19 @@ namespace ResourceLookup
 {
   internal static class ResourceNames
   {
-    internal static string aw(int id)
+    internal static string GetName(int id)
     {
       return id.ToString(System.Globalization.CultureInfo.InvariantCulture);
     }
   }
 }
 
-namespace a
+namespace Platform.Interop
 {
-  internal static class ZNA92hmoxNre8vigoc
+  internal static class LoaderStartup
   {
     /// <summary>The loader's start-up hook: with nothing hidden to unpack, it has nothing to start.</summary>
-    internal static void XD1ynrXzOmQX2()
+    internal static void Initialize()
     {
     }
   }

@@ -13,7 +13,7 @@ namespace Launcher
       // Both calls must come before any window is created, which is why they precede the splash.
       Application.EnableVisualStyles();
       Application.SetCompatibleTextRenderingDefault(false);
-      a.ZNA92hmoxNre8vigoc.XD1ynrXzOmQX2();
+      Platform.Interop.LoaderStartup.Initialize();
       string name = Assembly.GetExecutingAssembly().GetName().Name;
       FreeVideoToApp.Main main = null;
       DVDVideoSoft.Utils.Splash splash = null;
@@ -21,7 +21,7 @@ namespace Launcher
       // continues without it.
       try
       {
-        splash = DVDVideoSoft.Utils.Splash.ShowSplash(name, new System.Drawing.Bitmap(typeof (FreeVideoToApp.Main).Assembly.GetManifestResourceStream(ResourceLookup.ResourceNames.aw(8612))));
+        splash = DVDVideoSoft.Utils.Splash.ShowSplash(name, new System.Drawing.Bitmap(typeof (FreeVideoToApp.Main).Assembly.GetManifestResourceStream(ResourceLookup.ResourceNames.GetName(8612))));
       }
       catch
       {
