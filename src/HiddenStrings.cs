@@ -10,6 +10,14 @@ namespace Platform.Interop
       return id.ToString(System.Globalization.CultureInfo.InvariantCulture);
     }
   }
+
+  internal static class LoaderStartup
+  {
+    /// <summary>The loader's start-up hook: with nothing hidden to unpack, it has nothing to start.</summary>
+    internal static void Initialize()
+    {
+    }
+  }
 }
 
 namespace ResourceLookup
@@ -19,17 +27,6 @@ namespace ResourceLookup
     internal static string GetName(int id)
     {
       return id.ToString(System.Globalization.CultureInfo.InvariantCulture);
-    }
-  }
-}
-
-namespace Platform.Interop
-{
-  internal static class LoaderStartup
-  {
-    /// <summary>The loader's start-up hook: with nothing hidden to unpack, it has nothing to start.</summary>
-    internal static void Initialize()
-    {
     }
   }
 }
