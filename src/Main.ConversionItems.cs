@@ -37,16 +37,16 @@ namespace FreeVideoToApp
             {
             }
 
-            bool config_allows = false;
+            bool configAllows = false;
             try
             {
-                config_allows = FormattingFunctions.IsTrueValue(propman[iTunesPlaylistEnabled_PN]);
+                configAllows = FormattingFunctions.IsTrueValue(propman[iTunesPlaylistEnabled_PN]);
             }
             catch
             {
             }
 
-            enableITunesDirectConvert &= config_allows;
+            enableITunesDirectConvert &= configAllows;
             enableITunesDirectConvert &= (toMp3 || GetSelectedPreset().Extension.ToLower() == "m4a");
 
             // The progress dialog is created before Convert, which takes the list as given, so
@@ -216,11 +216,11 @@ namespace FreeVideoToApp
             // 10,000,000 ticks make a second. Example: 3725.4 s gives "01:02:05.4000000", cut to
             // "01:02:05". Substring(0, 8) assumes the text has at least eight characters, which
             // holds below one day; a day or more adds a "d." prefix and the cut drops the tail.
-            string s1 = dur == -1 ? Resources.NestedIds.Str_UnknownDuration : new TimeSpan((long)(dur * TimeSpan.TicksPerSecond)).ToString().Substring(0, 8);
+            string durationText = dur == -1 ? Resources.NestedIds.Str_UnknownDuration : new TimeSpan((long)(dur * TimeSpan.TicksPerSecond)).ToString().Substring(0, 8);
 
             // Create converted file item
-            ListViewItem item1 = fileListView.Items.Add(fileName);
-            item1.SubItems.Add(s1);
+            ListViewItem listItem = fileListView.Items.Add(fileName);
+            listItem.SubItems.Add(durationText);
 
             CreateNameFormatForm().Extension = GetPresetExtension();
 
@@ -261,19 +261,19 @@ namespace FreeVideoToApp
                     }
                 }
             }
-            catch (Exception ex1)
+            catch (Exception ex)
             {
                 if (Log.IsErrorEnabled)
                 {
-                    Log.Error("Can't retrieve tags from media file" + ex1.Message);
+                    Log.Error("Can't retrieve tags from media file" + ex.Message);
                 }
             }
 
-            item1.Tag = new ConversionItem(fileName,
-                                           Path.GetFileName(fileName),
-                                           conversionOptions,
-                                           ts);
-            listItemIndex = item1.Index;
+            listItem.Tag = new ConversionItem(fileName,
+                                              Path.GetFileName(fileName),
+                                              conversionOptions,
+                                              ts);
+            listItemIndex = listItem.Index;
 
             if (Log.IsTraceEnabled)
             {
