@@ -80,8 +80,8 @@ namespace FreeVideoToApp
 				}
 				appExtender.DoAction(Defs.ACT.CheckButtonsState.ToString(), null, null, null);
 			} else {
-				// Without a real extender, move up simply follows the remove button; otherwise the
-				// extender decides button states.
+				// Without a real extender, the Tags button simply follows the remove button; otherwise
+				// the extender decides button states.
 				editTagsButton.Enabled = removeButton.Enabled;
 			}
 			convertButton.Enabled = fileListView.Items.Count > 0;
@@ -96,7 +96,7 @@ namespace FreeVideoToApp
 				}
 				moveDownButton.Enabled = false;
 			}
-			// Merge follows the same rule against the first row, overriding the single-selection
+			// Move up follows the same rule against the first row, overriding the single-selection
 			// value assigned above.
 			moveUpButton.Enabled = fileListView.SelectedIndices.Count != 0 && fileListView.Items.Count > 1;
 			foreach (int index in fileListView.SelectedIndices) {
