@@ -96,7 +96,7 @@ namespace FreeVideoToApp
 		}
 
 		[MethodImpl (MethodImplOptions.NoInlining)]
-		private void OnIdleCheckButtons (object sender, EventArgs args)
+		private void OnCheckButtonsState (object sender, EventArgs args)
 		{
 			if (LocalizableForm.Log.IsTraceEnabled)
 			{

@@ -257,7 +257,7 @@ namespace FreeVideoToApp
 			this.categoryBox.FormattingEnabled = true;
 			this.categoryBox.Name = Loader.GetString(6728);
 			this.categoryBox.Text = "";
-			this.categoryBox.SelectedIndexChanged += new System.EventHandler(this.OnIdleCheckButtons);
+			this.categoryBox.SelectedIndexChanged += new System.EventHandler(this.OnCheckButtonsState);
 			// 
 			// categoryLabel
 			// 
